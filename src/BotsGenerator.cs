@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using OnlineJSON;
+using static OnlineJSON;
 using System.Globalization;
 using Firebase.Auth;
 using System;

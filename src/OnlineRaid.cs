@@ -604,7 +604,7 @@ public class OnlineRaid : MonoBehaviour
             {
                 if(UnityEngine.Random.value >= 0.1f)
                 {
-                    if(Locale.currentLanguage == LANGUAGE.RUSSIAN) graffiti[i].sprite = graffitiRU[i];
+                    if(Locale.currentLanguage == Locale.Lang.RU) graffiti[i].sprite = graffitiRU[i];
                     else graffiti[i].sprite = graffitiEN[i];
                 }
                 else

@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The scene table: for each scene the few lines that build its root objects (components, prefabs,
+/// array lengths, tags, layers, initial active states, data assets). Unset references are filled
+/// with blank objects by the engine stand-in (AutoFill); only what that can't give is set here.
+/// </summary>
+public static partial class Scenes
+{
+    static readonly List<(Button button, Component target, string method)> wiring = new List<(Button, Component, string)>();
+
+    public static void Register()
+    {
+        wiring.Clear();
+        Runtime.RegisterTags("Loader", "Surv", "Enemy", "Fence", "Block", "Pins", "Mebel", "Blood");
+        Runtime.RegisterAsset(Load<GunsData>("GunsData.json", FillGuns));
+        Runtime.RegisterAsset(Load<CountriesData>("CountriesData.json", c => c.countrydata.ForEach(d => d.flag = Blank(d.code))));
+        Runtime.RegisterAsset(SpriteSet<PeopleData>());
+        Runtime.RegisterAsset(SpriteSet<ZombieData>());
+        Runtime.RegisterScene("Promo", Promo);
+    }
+
+    // ---------- helpers ----------
+
+    static string AssetPath(string file) { return Path.Combine(AppContext.BaseDirectory, "assets", file); }
+
+    static T Load<T>(string file, Action<T> fill) where T : ScriptableObject
+    {
+        T asset = ScriptableObject.CreateInstance<T>();
+        asset.name = typeof(T).Name;
+        JsonUtility.FromJsonOverwrite(File.ReadAllText(AssetPath(file)), asset);
+        fill(asset);
+        return asset;
+    }
+
+    static void FillGuns(GunsData data)
+    {
+        foreach (GunsData.GunSpecs g in data.gunspecs)
+        {
+            string n = g.type.ToString();
+            g.icon = Blank(n + "Icon"); g.gunsprite = Blank(n); g.clipsprite = Blank(n + "Clip");
+            g.shot = new AudioClip { name = n + "Shot" }; g.reload = new AudioClip { name = n + "Reload" };
+        }
+    }
+
+    public static Sprite Blank(string name) { return new Sprite { name = name }; }
+    static Sprite[] Sprites(string name, int count) { return Enumerable.Range(0, count).Select(i => Blank(name + i)).ToArray(); }
+
+    /// <summary>PeopleData and ZombieData: 50 blank sprites for each body part.</summary>
+    static T SpriteSet<T>() where T : ScriptableObject
+    {
+        T set = ScriptableObject.CreateInstance<T>();
+        set.name = typeof(T).Name;
+        foreach (var f in typeof(T).GetFields().Where(f => f.FieldType == typeof(Sprite[]))) f.SetValue(set, Sprites(f.Name, 50));
+        return set;
+    }
+
+    public static GameObject Obj(string name, params Type[] components)
+    {
+        GameObject g = new GameObject(name);
+        foreach (Type t in components) g.AddComponent(t);
+        return g;
+    }
+
+    public static GameObject Prefab(string name, string tag, params Type[] components)
+    {
+        GameObject g = Runtime.Prefab(name);
+        g.tag = tag;
+        foreach (Type t in components) g.AddComponent(t);
+        return g;
+    }
+
+    /// <summary>A button in the scene whose onClick calls target's public method.</summary>
+    public static Button Wire(Button button, Component target, string method)
+    {
+        wiring.Add((button, target, method));
+        button.onClick.AddListener(() => target.GetType().GetMethod(method, Type.EmptyTypes)?.Invoke(target, null));
+        return button;
+    }
+
+    public static List<Button> WiredTo(Component target, string method)
+    {
+        return wiring.Where(w => w.button && w.target == target && w.method == method).Select(w => w.button).ToList();
+    }
+
+    public static void Message(Component c, string method) { Runtime.Call(c, method); }
+
+    // ---------- scenes ----------
+
+    /// <summary>MainMenu's persistent object: tag "Loader", kept across scenes.</summary>
+    public static void LoaderObject()
+    {
+        GameObject g = Obj("Loader", typeof(Loader));
+        g.tag = "Loader";
+        UnityEngine.Object.DontDestroyOnLoad(g);
+    }
+
+    /// <summary>Zombies walk in from the left, one by one; parallax layers scroll behind them.</summary>
+    static void Promo()
+    {
+        Promo promo = Obj("Promo", typeof(Promo)).GetComponent<Promo>();
+        promo.zmax = 10;
+        promo.zombiePrefabs = Enumerable.Range(0, 3).Select(i =>
+        {
+            GameObject z = Prefab("Zombie" + i, "Enemy", typeof(PromoController));
+            z.layer = 12;
+            return z;
+        }).ToArray();
+        for (int i = 0; i < 3; i++)
+        {
+            Parallax layer = Obj("Parallax" + i, typeof(Parallax)).GetComponent<Parallax>();
+            layer.scrollSpeed = 0.5f * (i + 1);
+            layer.tileSizeZ = 20f;
+            layer.transform.position = new Vector3(0, 0, 10 - i);
+        }
+    }
+}

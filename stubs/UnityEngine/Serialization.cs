@@ -1,0 +1,97 @@
+// Stand-in for the engine's serialization rules (which fields a scene and Instantiate keep) and for the
+// way a scene assigns references: AutoFill gives unset references blank objects of their types.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class SerializedFields
+    {
+        static readonly Dictionary<Type, FieldInfo[]> cache = new Dictionary<Type, FieldInfo[]>();
+        static readonly HashSet<Type> roots = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject), typeof(object), typeof(Transform) };
+
+        static bool EngineType(Type t) { return t.Namespace != null && t.Namespace.StartsWith("UnityEngine"); }
+
+        /// <summary>Public fields and [SerializeField] ones of serializable types; every field of the engine's own types.</summary>
+        internal static FieldInfo[] Fields(Type type)
+        {
+            if (cache.TryGetValue(type, out FieldInfo[] found)) return found;
+            var list = new List<FieldInfo>();
+            for (Type t = type; t != null && !roots.Contains(t); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (EngineType(t) ? !f.IsInitOnly : IsSerialized(f)) list.Add(f);
+                }
+            return cache[type] = list.ToArray();
+        }
+
+        internal static bool IsSerialized(FieldInfo f)
+        {
+            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+            if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) return false;
+            return SerializableType(f.FieldType);
+        }
+
+        internal static bool SerializableType(Type t)
+        {
+            if (t.IsArray) return t.GetArrayRank() == 1 && SerializableType(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return SerializableType(t.GetGenericArguments()[0]);
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+            if (EngineType(t)) return true;
+            return t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !(t.IsGenericType);
+        }
+    }
+
+    /// <summary>
+    /// What a scene that assigns every reference would hold: a serialized, visible reference field
+    /// left unset points at the scene's one object of a game class, or at the loaded asset of its
+    /// type, or at a blank object named after the field (a child of the component's object).
+    /// </summary>
+    public static class AutoFill
+    {
+        static bool IsPrefabName(string n) { return n.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0; }
+
+        internal static void Fill(Component c)
+        {
+            if (c is Transform || c.destroyed) return;
+            foreach (FieldInfo f in SerializedFields.Fields(c.GetType()))
+            {
+                if (f.DeclaringType.Namespace != null && f.DeclaringType.Namespace.StartsWith("UnityEngine")) continue;
+                if (f.GetCustomAttribute<HideInInspector>() != null) continue;
+                Type t = f.FieldType;
+                if (t.IsArray || !typeof(Object).IsAssignableFrom(t) || (f.GetValue(c) as Object) != null) continue;
+                Object value = Blank(t, f.Name, c);
+                if (value != null) f.SetValue(c, value);
+            }
+        }
+
+        static Object Blank(Type t, string name, Component owner)
+        {
+            if (typeof(ScriptableObject).IsAssignableFrom(t)) return Runtime.Asset(t);
+            if (t == typeof(Sprite)) return new Sprite { name = name };
+            if (t == typeof(AudioClip)) return new AudioClip { name = name };
+            if (t == typeof(Material)) return new Material { name = name };
+            if (t == typeof(Font)) return new Font { name = name };
+            if (typeof(Component).IsAssignableFrom(t) && !Engine(t))
+            {
+                Object existing = Runtime.Objects().SelectMany(g => g.components).FirstOrDefault(x => t.IsInstanceOfType(x));
+                return existing;
+            }
+            if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
+            {
+                if (owner.gameObject.isAsset && t == typeof(GameObject) && IsPrefabName(name)) return null;
+                GameObject g = new GameObject(name, IsPrefabName(name));
+                if (!g.isAsset) g.transform.SetParent(owner.transform, false);
+                if (t == typeof(GameObject)) { g.active = IsPrefabName(name); return g; }
+                if (t == typeof(Transform)) return g.transform;
+                return g.AddComponent(t);
+            }
+            return null;
+        }
+
+        static bool Engine(Type t) { return t.Namespace != null && t.Namespace.StartsWith("UnityEngine"); }
+    }
+}
