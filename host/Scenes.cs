@@ -95,7 +95,7 @@ public static partial class Scenes
     /// <summary>MainMenu's persistent object: tag "Loader", kept across scenes.</summary>
     public static void LoaderObject()
     {
-        GameObject g = Obj("Loader", typeof(Loader));
+        GameObject g = Obj("Loader", typeof(Loader), typeof(FirebaseZFHD));
         g.tag = "Loader";
         UnityEngine.Object.DontDestroyOnLoad(g);
     }

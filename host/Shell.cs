@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The typed commands of the host, one a line:
 ///   wait S                       run frames for S seconds of game time
-///   click Type[#n].Method [arg]  what a button wired to that public method does
+///   click Type[#n].Method [args] what a button wired to that public method does
 ///   set Type[#n].field value     typing into an InputField, moving a Slider, ticking a Toggle, picking a Dropdown item
 ///   touch Type[#n] down|up|drag [x y]  pointer events on that component
 ///   screen                       the scene's name, the active texts and widgets, the active tagged objects
@@ -24,7 +24,7 @@ public class Shell
         Runtime.Reset();
         Scenes.Register();
         if (scene != "MainMenu" && GameObject.FindGameObjectWithTag("Loader") == null) Runtime.Build(Scenes.LoaderObject);
-        Runtime.LoadScene(scene);
+        Runtime.Run(() => Runtime.LoadScene(scene));
         return new Shell();
     }
 
@@ -32,24 +32,28 @@ public class Shell
     {
         string[] words = line.Trim().Split(' ', 2);
         string rest = words.Length > 1 ? words[1].Trim() : "";
-        try
+        if (words[0] == "wait") return Wait(float.Parse(rest, CultureInfo.InvariantCulture));
+        string output = "";
+        Runtime.Run(() =>
         {
-            switch (words[0])
+            try
             {
-                case "": return "";
-                case "wait": return Wait(float.Parse(rest, CultureInfo.InvariantCulture));
-                case "click": return Click(rest);
-                case "set": return Set(rest);
-                case "touch": return Touch(rest);
-                case "screen": return Screen();
-                default: return "unknown command: " + words[0];
+                switch (words[0])
+                {
+                    case "": break;
+                    case "click": output = Click(rest); break;
+                    case "set": output = Set(rest); break;
+                    case "touch": output = Touch(rest); break;
+                    case "screen": output = Screen(); break;
+                    default: output = "unknown command: " + words[0]; break;
+                }
             }
-        }
-        catch (TargetInvocationException e) { Runtime.OnException(e.InnerException); return ""; }
-        catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is InvalidCastException)
-        {
-            return "error: " + e.Message;
-        }
+            catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is InvalidCastException)
+            {
+                output = "error: " + e.Message;
+            }
+        });
+        return output;
     }
 
     /// <summary>Frames until S seconds of game time pass; while time stands still, as many frames as S seconds would take.</summary>
@@ -100,10 +104,14 @@ public class Shell
         string method = words[0].Substring(dot + 1);
         List<Button> wired = Scenes.WiredTo(target, method);
         if (wired.Count > 0 && !wired.Any(CanPress)) return "(the button for " + method + " can't be pressed)";
+        string[] given = words.Length > 1 ? words[1].Split(' ') : new string[0];
         MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-            .Where(x => x.Name == method).OrderBy(x => x.GetParameters().Length == (words.Length > 1 ? 1 : 0) ? 0 : 1).FirstOrDefault();
+            .Where(x => x.Name == method).OrderBy(x => Math.Abs(x.GetParameters().Length - given.Length)).FirstOrDefault();
         if (m == null) throw new ArgumentException("no public method " + method + " on " + target.GetType().Name);
-        object[] args = m.GetParameters().Select(p => words.Length > 1 ? Convert(words[1], p.ParameterType) : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
+        ParameterInfo[] ps = m.GetParameters();
+        // One word an argument; the last argument takes the rest of the line.
+        if (ps.Length > 0 && given.Length > ps.Length) given = given.Take(ps.Length - 1).Append(string.Join(" ", given.Skip(ps.Length - 1))).ToArray();
+        object[] args = ps.Select((p, i) => i < given.Length ? Convert(given[i], p.ParameterType) : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
         m.Invoke(target, args);
         return "";
     }

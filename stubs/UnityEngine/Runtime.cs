@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -28,7 +29,11 @@ namespace UnityEngine
         public static string SceneName { get; private set; } = "";
         public static bool Building { get { return buildDepth > 0; } }
         public static Action<string> OnSceneLoaded;
-        public static Action<Exception> OnException = e => Console.WriteLine(e.InnerException ?? e);
+        public static Action<Exception> OnException = e =>
+        {
+            if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+            Console.WriteLine(e.GetType().Name + ": " + e.Message + "\n" + string.Join("\n", (e.StackTrace ?? "").Split('\n').Take(3)));
+        };
 
         internal class Invocation
         {
@@ -36,6 +41,38 @@ namespace UnityEngine
             internal float at;
             internal readonly float repeat;
             internal Invocation(string method, float at, float repeat) { this.method = method; this.at = at; this.repeat = repeat; }
+        }
+
+        /// <summary>
+        /// Game code runs on this scheduler, so a task continuation that the code starts (ContinueWith)
+        /// is queued and runs at the start of the next frame on the main thread: the same order every run.
+        /// </summary>
+        sealed class MainThread : TaskScheduler
+        {
+            readonly Queue<Task> queue = new Queue<Task>();
+            protected override void QueueTask(Task task) { lock (queue) queue.Enqueue(task); }
+            protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) { return TryExecuteTask(task); }
+            protected override IEnumerable<Task> GetScheduledTasks() { lock (queue) return queue.ToArray(); }
+            internal void Drain()
+            {
+                int n;
+                lock (queue) n = queue.Count;
+                for (int i = 0; i < n; i++)
+                {
+                    Task t;
+                    lock (queue) t = queue.Dequeue();
+                    TryExecuteTask(t);
+                }
+            }
+        }
+        static readonly MainThread main = new MainThread();
+
+        /// <summary>Runs game code on the main thread's scheduler; an exception is logged as the engine logs it.</summary>
+        public static void Run(Action action)
+        {
+            var t = new Task(action);
+            t.RunSynchronously(main);
+            if (t.IsFaulted) OnException(t.Exception.InnerException);
         }
 
         public static void RegisterScene(string name, Action build) { scenes[name] = build; }
@@ -190,8 +227,11 @@ namespace UnityEngine
         // ---------- frames ----------
 
         /// <summary>One frame: Start, Update, coroutines and invokes, LateUpdate, physics, end of frame, destroys.</summary>
-        public static void Step()
+        public static void Step() { Run(StepFrame); }
+
+        static void StepFrame()
         {
+            main.Drain();
             Time.Advance(FrameStep);
             List<Component> live = Objects().SelectMany(g => g.components).ToList();
             foreach (Component c in live)

@@ -75,7 +75,7 @@ namespace UnityEngine
             if (t == typeof(AudioClip)) return new AudioClip { name = name };
             if (t == typeof(Material)) return new Material { name = name };
             if (t == typeof(Font)) return new Font { name = name };
-            if (typeof(Component).IsAssignableFrom(t) && !Engine(t))
+            if (typeof(Component).IsAssignableFrom(t) && !StandIn(t))
             {
                 Object existing = Runtime.Objects().SelectMany(g => g.components).FirstOrDefault(x => t.IsInstanceOfType(x));
                 return existing;
@@ -92,6 +92,7 @@ namespace UnityEngine
             return null;
         }
 
-        static bool Engine(Type t) { return t.Namespace != null && t.Namespace.StartsWith("UnityEngine"); }
+        /// <summary>The engine's and the outside services' types get a blank object; the game's own point at the scene's one.</summary>
+        static bool StandIn(Type t) { return t.Assembly == typeof(AutoFill).Assembly; }
     }
 }
