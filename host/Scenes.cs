@@ -23,6 +23,7 @@ public static partial class Scenes
         Runtime.RegisterAsset(SpriteSet<PeopleData>());
         Runtime.RegisterAsset(SpriteSet<ZombieData>());
         Runtime.RegisterScene("Promo", Promo);
+        RegisterBase();
     }
 
     // ---------- helpers ----------
@@ -95,7 +96,7 @@ public static partial class Scenes
     /// <summary>MainMenu's persistent object: tag "Loader", kept across scenes.</summary>
     public static void LoaderObject()
     {
-        GameObject g = Obj("Loader", typeof(Loader), typeof(FirebaseZFHD));
+        GameObject g = Obj("Loader", typeof(Loader), typeof(Ads), typeof(FirebaseZFHD));
         g.tag = "Loader";
         UnityEngine.Object.DontDestroyOnLoad(g);
     }

@@ -102,6 +102,17 @@ public class Shell
         int dot = words[0].LastIndexOf('.');
         Component target = Find(words[0].Substring(0, dot));
         string method = words[0].Substring(dot + 1);
+        FieldInfo field = target.GetType().GetField(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        if (field != null)
+        {
+            // A button that the component holds: pressing it does what its listeners do.
+            object held = field.GetValue(target);
+            Button button = held as Button ?? (held as GameObject)?.GetComponent<Button>();
+            if (button == null) throw new ArgumentException(words[0] + " is not a button");
+            if (!CanPress(button)) return "(" + method + " can't be pressed)";
+            button.onClick.Invoke();
+            return "";
+        }
         List<Button> wired = Scenes.WiredTo(target, method);
         if (wired.Count > 0 && !wired.Any(CanPress)) return "(the button for " + method + " can't be pressed)";
         string[] given = words.Length > 1 ? words[1].Split(' ') : new string[0];
@@ -142,14 +153,19 @@ public class Shell
         return "";
     }
 
+    Vector2 lastPointer;
+
     public string Touch(string spec)
     {
         string[] words = spec.Split(' ');
         Component target = Find(words[0]);
         var data = new PointerEventData(EventSystem.current);
         if (words.Length >= 4) data.position = new Vector2(float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
+        data.delta = data.position - lastPointer;
+        lastPointer = data.position;
         UnityEngine.Input.mousePosition = data.position;
-        foreach (Component c in target.GetComponents<MonoBehaviour>())
+        // The event system reaches only enabled behaviours.
+        foreach (Component c in target.GetComponents<MonoBehaviour>().Where(b => b.enabled))
         {
             switch (words[1])
             {

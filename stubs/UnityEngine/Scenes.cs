@@ -49,11 +49,13 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public bool isPlaying { get; private set; }
+        float playingUntil;
+        /// <summary>True while the clip started by Play lasts (one-shots don't count), in game time.</summary>
+        public bool isPlaying { get { return Time.time < playingUntil; } }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
+        public void Play() { playingUntil = clip == null ? 0f : loop ? float.MaxValue : Time.time + clip.length; }
+        public void Stop() { playingUntil = 0f; }
+        public void Pause() { playingUntil = 0f; }
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
@@ -114,6 +116,6 @@ namespace UnityEngine.EventSystems
     }
 }
 
-// Namespaces that scripts import and use nothing of.
-namespace UnityEngine.Serialization { }
-namespace UnityEngine.Networking { }
+// Namespaces that scripts import and use nothing of; one type each, so that the namespace exists.
+namespace UnityEngine.Serialization { public sealed class FormerlySerializedAsAttribute : System.Attribute { public FormerlySerializedAsAttribute(string oldName) { } } }
+namespace UnityEngine.Networking { public class UnityWebRequest { } }

@@ -54,17 +54,26 @@ namespace UnityEngine
     {
         static bool IsPrefabName(string n) { return n.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0; }
 
-        internal static void Fill(Component c)
+        public static void Fill(Component c)
         {
             if (c is Transform || c.destroyed) return;
             foreach (FieldInfo f in SerializedFields.Fields(c.GetType()))
             {
                 if (f.DeclaringType.Namespace != null && f.DeclaringType.Namespace.StartsWith("UnityEngine")) continue;
-                if (f.GetCustomAttribute<HideInInspector>() != null) continue;
                 Type t = f.FieldType;
-                if (t.IsArray || !typeof(Object).IsAssignableFrom(t) || (f.GetValue(c) as Object) != null) continue;
-                Object value = Blank(t, f.Name, c);
-                if (value != null) f.SetValue(c, value);
+                object value = f.GetValue(c);
+                // As the engine deserializes them: no null strings, lists, arrays or serializable classes.
+                if (value == null && !typeof(Object).IsAssignableFrom(t))
+                {
+                    if (t == typeof(string)) f.SetValue(c, "");
+                    else if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+                    else if (!t.IsAbstract && !t.IsInterface) f.SetValue(c, Activator.CreateInstance(t, true));
+                    continue;
+                }
+                if (f.GetCustomAttribute<HideInInspector>() != null) continue;
+                if (t.IsArray || !typeof(Object).IsAssignableFrom(t) || (value as Object) != null) continue;
+                Object blank = Blank(t, f.Name, c);
+                if (blank != null) f.SetValue(c, blank);
             }
         }
 
@@ -75,10 +84,17 @@ namespace UnityEngine
             if (t == typeof(AudioClip)) return new AudioClip { name = name };
             if (t == typeof(Material)) return new Material { name = name };
             if (t == typeof(Font)) return new Font { name = name };
+            if (typeof(Component).IsAssignableFrom(t) && t != typeof(Transform))
+            {
+                // The object's own component of that type, as for coll, anim or sound.
+                Component own = owner.gameObject.GetComponent(t);
+                if (own != null) return own;
+            }
             if (typeof(Component).IsAssignableFrom(t) && !StandIn(t))
             {
-                Object existing = Runtime.Objects().SelectMany(g => g.components).FirstOrDefault(x => t.IsInstanceOfType(x));
-                return existing;
+                // A game class: the one in the owner's own hierarchy, else the scene's one.
+                Component mine = owner.transform.root.SelfAndDescendants().Select(x => x.gameObject.GetComponent(t)).FirstOrDefault(x => x != null);
+                return mine ?? Runtime.Objects().SelectMany(g => g.components).FirstOrDefault(x => t.IsInstanceOfType(x));
             }
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
             {

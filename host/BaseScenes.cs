@@ -1,0 +1,237 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>The base mode's scenes: Loading, OfflineHome/OnlineHome and OfflineRaid/OnlineRaid.</summary>
+public static partial class Scenes
+{
+    static void RegisterBase()
+    {
+        Runtime.RegisterScene("Loading", Loading);
+        Runtime.RegisterScene("OfflineHome", () => Home(true));
+        Runtime.RegisterScene("OnlineHome", () => Home(false));
+        Runtime.RegisterScene("OfflineRaid", () => Raid(true));
+        Runtime.RegisterScene("OnlineRaid", () => Raid(false));
+    }
+
+    static void Loading()
+    {
+        Obj("Loading", typeof(Loading));
+    }
+
+    // ---------- what every scene of the base mode holds ----------
+
+    static Camera MainCamera()
+    {
+        Camera cam = Obj("Main Camera", typeof(Camera)).GetComponent<Camera>();
+        cam.tag = "MainCamera";
+        cam.transform.position = new Vector3(0, 0, -10);
+        return cam;
+    }
+
+    /// <summary>
+    /// Fills the component's unset references now, then puts each auto-filled widget under the
+    /// panel whose name starts as the widget's does (warningText under warningPanel), so a hidden
+    /// panel hides its texts; then gives its empty arrays blank elements.
+    /// </summary>
+    static void Dress(Component c, int arrayLength = 16)
+    {
+        AutoFill.Fill(c);
+        var fields = c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public);
+        var panels = fields.Where(f => f.FieldType == typeof(GameObject) && f.Name.EndsWith("Panel"))
+            .Select(f => (prefix: f.Name.Substring(0, f.Name.Length - 5), panel: (GameObject)f.GetValue(c)))
+            .Where(p => p.panel != null && p.panel.transform.parent == c.transform).OrderByDescending(p => p.prefix.Length).ToList();
+        foreach (FieldInfo f in fields)
+        {
+            Transform t = (f.GetValue(c) as Component)?.transform ?? (f.GetValue(c) as GameObject)?.transform;
+            if (t == null || t.parent != c.transform || t.gameObject.name != f.Name || f.Name.EndsWith("Panel")) continue;
+            var home = panels.FirstOrDefault(p => f.Name.StartsWith(p.prefix) && p.prefix.Length > 0);
+            if (home.panel != null) t.SetParent(home.panel.transform, false);
+        }
+        foreach (FieldInfo f in fields.Where(f => f.FieldType.IsArray && ((Array)f.GetValue(c) ?? Array.Empty<object>()).Length == 0))
+        {
+            Type e = f.FieldType.GetElementType();
+            Array a = Array.CreateInstance(e, arrayLength);
+            for (int i = 0; i < arrayLength; i++)
+            {
+                object item = e == typeof(Sprite) ? Blank(f.Name + i)
+                    : e == typeof(AudioClip) ? new AudioClip { name = f.Name + i }
+                    : e == typeof(GameObject) ? (object)Child(c, f.Name + i, f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0 ? null : typeof(Transform))
+                    : typeof(Component).IsAssignableFrom(e) ? Child(c, f.Name + i, e).GetComponent(e) : null;
+                a.SetValue(item, i);
+            }
+            f.SetValue(c, a);
+        }
+    }
+
+    /// <summary>An inactive child object (a room, a pen, a panel), or an active one holding a component.</summary>
+    static GameObject Child(Component parent, string name, Type component)
+    {
+        GameObject g = new GameObject(name);
+        g.transform.SetParent(parent.transform, false);
+        if (component == null) g.SetActive(false);
+        else if (component != typeof(Transform)) g.AddComponent(component);
+        return g;
+    }
+
+    /// <summary>Buttons of the scene wired to the controller's methods: ("tradeButton", "MakeChange").</summary>
+    static void WireButtons(Component c, params string[] pairs)
+    {
+        for (int i = 0; i < pairs.Length; i += 2)
+            Wire((Button)c.GetType().GetField(pairs[i]).GetValue(c), c, pairs[i + 1]);
+    }
+
+    static GameObject Body(GameObject g, string tag, int layer, float scale, Vector2 size)
+    {
+        g.tag = tag;
+        g.layer = layer;
+        g.transform.localScale = new Vector3(scale, scale, scale);
+        g.AddComponent<BoxCollider2D>().size = size;
+        g.AddComponent<Rigidbody2D>();
+        return g;
+    }
+
+    static GameObject TradeRow(string itemType)
+    {
+        GameObject row = Prefab("trade" + itemType, "Untagged", typeof(OnlineTradeItem));
+        row.GetComponent<OnlineTradeItem>().itemType = itemType;
+        foreach (string button in new[] { "PlusButton", "MinusButton" })
+        {
+            GameObject b = new GameObject(button, typeof(Button), typeof(OnlinePlusMinus));
+            b.transform.SetParent(row.transform, false);
+        }
+        return row;
+    }
+
+    static void TradeRows(Component c)
+    {
+        foreach (string item in new[] { "Bullets", "Food", "Water", "Wood", "Stone", "Metal", "Medkits", "Gun", "Details" })
+            c.GetType().GetField("trade" + item).SetValue(c, TradeRow(item == "Gun" ? "" : item));
+    }
+
+    static GameObject FencePrefab(OnlineJSON.FenceType type)
+    {
+        GameObject g = Prefab(type + "Prefab", "Fence", typeof(OnlineFence), typeof(BoxCollider2D));
+        g.GetComponent<BoxCollider2D>().size = new Vector2(1f, 1.5f);
+        OnlineFence fence = g.GetComponent<OnlineFence>();
+        fence.fenceType = type;
+        GameObject button = new GameObject("repairButton", typeof(Button));
+        button.transform.SetParent(g.transform, false);
+        fence.repairButton = button;
+        return g;
+    }
+
+    static void Fences(Component c)
+    {
+        foreach (OnlineJSON.FenceType t in Enum.GetValues(typeof(OnlineJSON.FenceType)))
+            c.GetType().GetField(t.ToString().ToLowerInvariant() + "Prefab").SetValue(c, FencePrefab(t));
+    }
+
+    static GameObject FirePrefab()
+    {
+        return Prefab("firePrefab", "Untagged", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+    }
+
+    static GameObject Generator(bool isRaid)
+    {
+        GameObject g = Obj("generator", typeof(OnlineGenerator));
+        g.GetComponent<OnlineGenerator>().isRaid = isRaid;
+        g.SetActive(false);
+        return g;
+    }
+
+    // ---------- scenes ----------
+
+    /// <summary>The base: survivors in rooms, the wave's zombies, fences, pens, generator, trade and lottery.</summary>
+    static void Home(bool offline)
+    {
+        Camera cam = MainCamera();
+        // The save's object wakes first, so its paths are set when the controller loads.
+        Obj("Save", typeof(OnlineJSON));
+        GameObject main = Obj("OnlineHome", typeof(OnlineHome), typeof(AudioSource));
+        OnlineHome home = main.GetComponent<OnlineHome>();
+        home.offlineMode = offline;
+        home.swipe = Obj("Swipe", typeof(OnlineSwipe)).GetComponent<OnlineSwipe>();
+        home.swipe.cam = cam.transform;
+        home.swipe.minX = -15f;
+        home.swipe.maxX = 10f;
+        home.survPrefab = Body(Prefab("Survivor", "Surv", typeof(OnlineSurv)), "Surv", 10, 0.2f, new Vector2(4f, 8f));
+        home.zombiePrefab = Body(Prefab("Zombie", "Enemy", typeof(OnlineZombie)), "Enemy", 12, 0.2f, new Vector2(4f, 8f));
+        home.deadPrefab = Prefab("deadPrefab", "Untagged", typeof(DeadSurv));
+        home.changegunItem = Prefab("changegunItem", "Untagged", typeof(OnlineGunItem), typeof(Button));
+        home.zombieItem = Prefab("zombieItem", "Untagged", typeof(OnlineZombieItem), typeof(Button));
+        home.zombiefeedItem = Prefab("zombiefeedItem", "Untagged", typeof(OnlineZombieItem));
+        home.ratingItem = Prefab("ratingItem", "Untagged", typeof(OnlineRatingItem));
+        home.battlePeoplePrefab = Prefab("battlePeoplePrefab", "Untagged", typeof(OnlineRaidItem));
+        home.firePrefab = FirePrefab();
+        TradeRows(home);
+        Fences(home);
+        home.generator = Generator(false);
+        BoxCollider2D room = Obj("roomCollider", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+        room.isTrigger = true;
+        home.roomCollider = room;
+        home.rooms = Enumerable.Range(0, 8).Select(i => Child(home, "room" + i, null)).ToArray();
+        home.rooms[0].SetActive(true);
+        home.zagons = Enumerable.Range(0, 2).Select(i => Child(home, "zagon" + i, null)).ToArray();
+        Dress(home);
+        home.topPanel.SetActive(true);
+        OnlineLottery lottery = home.lotteryWheelPanel.AddComponent<OnlineLottery>();
+        home.lottery = lottery;
+        lottery.home = home;
+        lottery.items = Enumerable.Range(0, 11).Select(i => Child(lottery, "lotteryItem" + i, typeof(OnlineLotteryItem)).GetComponent<OnlineLotteryItem>()).ToArray();
+        Child(lottery, "Spin", typeof(OnlineLotterySpin)).GetComponent<OnlineLotterySpin>().lottery = lottery;
+        Dress(lottery, 7);
+        WireButtons(home, "tradeButton", "MakeChange", "battleButton", "OpenBattle", "buildButton", "BuildOpen",
+            "moveButton", "OpenMove", "repairButton", "OpenRepair", "changeButton", "ChangeOpen", "raidButton", "RaidOpen",
+            "peopleButton", "PeopleOpen", "zombiesButton", "ZombiesOpen", "ratingButton", "RatingsOpen",
+            "lotteryButton", "OpenLottery", "lotteryPlayButton", "PlayLottery", "zombieupgradeComplete", "CloseZombieUpgrade",
+            "buildroomButton", "BuildRoom", "buildzagonButton", "BuildZagon", "buildtrapButton", "BuildTrap",
+            "buildfilterButton", "BuildFilter", "buildverstakButton", "BuildVerstak", "buildbullets50Button", "BuildBullets50",
+            "buildbullets100Button", "BuildBullets100", "buildgeneratorButton", "BuildGenerator", "buildcarButton", "BuildCar",
+            "buildsafeButton", "BuildSafe", "buildgen2Button", "BuildGenerator2");
+    }
+
+    /// <summary>The raid's map: houses with their zombies, opponents' houses, the zombie hunt, trader and gunner.</summary>
+    static void Raid(bool offline)
+    {
+        Camera cam = MainCamera();
+        Obj("Save", typeof(OnlineJSON));
+        GameObject main = Obj("OnlineRaid", typeof(OnlineRaid), typeof(AudioSource));
+        OnlineRaid raid = main.GetComponent<OnlineRaid>();
+        raid.offlineMode = offline;
+        raid.swipe = Obj("Swipe", typeof(OnlineSwipe)).GetComponent<OnlineSwipe>();
+        raid.swipe.cam = cam.transform;
+        raid.swipe.minX = -15f;
+        raid.swipe.maxX = 10f;
+        GameObject surv = Body(Prefab("Survivor", "Surv", typeof(OnlineSurvRaid)), "Surv", 16, 0.2f, new Vector2(4f, 8f));
+        surv.SetActive(false);
+        raid.survPrefab = surv;
+        GameObject zombie = Body(Prefab("Zombie", "Enemy", typeof(OnlineZombieRaid)), "Enemy", 12, 0.2f, new Vector2(4f, 8f));
+        zombie.SetActive(false);
+        raid.zombiePrefab = zombie;
+        raid.zombiecatchPrefab = Body(Prefab("ZombieCatch", "Enemy", typeof(ZombieCatch)), "Enemy", 12, 0.2f, new Vector2(4f, 8f));
+        raid.firePrefab = FirePrefab();
+        raid.housePrefab = Prefab("housePrefab", "Untagged", typeof(OnlineRaidHouse), typeof(Button));
+        raid.mhousePrefab = Prefab("mhousePrefab", "Untagged", typeof(OnlineRaidHouse), typeof(Button));
+        raid.onlinehousePrefab = Prefab("onlinehousePrefab", "Untagged", typeof(OnlineRaidHouse), typeof(Button));
+        raid.onlinehousePrefab.GetComponent<OnlineRaidHouse>().isOnline = true;
+        raid.zombiecatchhousePrefab = Prefab("zombiecatchhousePrefab", "Untagged", typeof(OnlineRaidHouse), typeof(Button));
+        raid.zombiecatchhousePrefab.GetComponent<OnlineRaidHouse>().isCatch = true;
+        raid.traderPrefab = Prefab("traderPrefab", "Untagged", typeof(OnlineRaidTrader), typeof(Button));
+        raid.gunnerPrefab = Prefab("gunnerPrefab", "Untagged", typeof(OnlineRaidTrader), typeof(Button));
+        raid.attackPrefab = Prefab("attackPrefab", "Untagged", typeof(OnlineRaidItem));
+        raid.awardPrefab = Prefab("awardPrefab", "Untagged", typeof(OnlineRaidAwardItem));
+        raid.awardgunPrefab = Prefab("awardgunPrefab", "Untagged", typeof(OnlineRaidAwardItem));
+        TradeRows(raid);
+        Fences(raid);
+        raid.generator = Generator(true);
+        raid.scope = Obj("Scope", typeof(Scope)).GetComponent<Scope>();
+        raid.scope.enabled = false;
+        Dress(raid);
+        raid.mapPanel.SetActive(true);
+        raid.topPanel.SetActive(true);
+        WireButtons(raid, "tradeButton", "MakeChange", "attackButton", "AttackOpen", "gunnerButton", "GunnerRepair");
+    }
+}
