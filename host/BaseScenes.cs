@@ -47,7 +47,8 @@ public static partial class Scenes
         {
             Transform t = (f.GetValue(c) as Component)?.transform ?? (f.GetValue(c) as GameObject)?.transform;
             if (t == null || t.parent != c.transform || t.gameObject.name != f.Name || f.Name.EndsWith("Panel")) continue;
-            var home = panels.FirstOrDefault(p => f.Name.StartsWith(p.prefix) && p.prefix.Length > 0);
+            // The button named as its panel (repairButton for repairPanel) opens it, so it stays outside.
+            var home = panels.FirstOrDefault(p => f.Name.StartsWith(p.prefix) && p.prefix.Length > 0 && f.Name != p.prefix + "Button");
             if (home.panel != null) t.SetParent(home.panel.transform, false);
         }
         foreach (FieldInfo f in fields.Where(f => f.FieldType.IsArray && ((Array)f.GetValue(c) ?? Array.Empty<object>()).Length == 0))

@@ -59,3 +59,138 @@ public class BaseTests
         Assert.Empty(Play.Tagged("Enemy"));
     }
 }
+
+public class FenceTests
+{
+    static OnlineJSON.OnlineFences Fence(OnlineJSON.FenceType type, float x)
+    {
+        return new OnlineJSON.OnlineFences { type = type, posx = x.ToString("F3", System.Globalization.CultureInfo.InvariantCulture), posy = "-4.300",
+            hp = OnlineHelpers.GetMaxHealth(type).ToString("F1", System.Globalization.CultureInfo.InvariantCulture), dmg = OnlineHelpers.GetFenceDamage(type).ToString("F1", System.Globalization.CultureInfo.InvariantCulture) };
+    }
+
+    static Shell Start(Action<OnlineJSON.ZFHDJSON> change)
+    {
+        OnlineJSON json = Play.Component<OnlineJSON>();
+        json.Load();
+        change(json.GetZFHDJSON());
+        json.Save();
+        return Shell.Start("OfflineHome");
+    }
+
+    [Fact]
+    public void WireHurtsTheZombiesThatBreakIt()
+    {
+        UnityEngine.Random.InitState(5);
+        Shell shell = Start(z => { z.blts = 0; z.fncs.Add(Fence(OnlineJSON.FenceType.Provoloka, 0f)); });
+        shell.Wait(8f);
+        OnlineFence fence = UnityEngine.Object.FindObjectOfType<OnlineFence>();
+        OnlineZombie first = UnityEngine.Object.FindObjectsOfType<OnlineZombie>().OrderByDescending(z => z.transform.position.x).First();
+        shell.Wait(35f);
+        Assert.True(first.zhealth < 55f);
+        Assert.True(fence == null);
+        Assert.Empty(Play.Tagged("Fence"));
+    }
+
+    [Fact]
+    public void ADamagedWallIsRepairedForWoodThroughItsButton()
+    {
+        Shell shell = Start(z => { z.isd = false; z.wood = 50; var f = Fence(OnlineJSON.FenceType.WoodWall, 0f); f.hp = "100.0"; z.fncs.Add(f); });
+        shell.Wait(2f);
+        Assert.Equal("", shell.Run("click OnlineHome.OpenRepair"));
+        OnlineFence fence = UnityEngine.Object.FindObjectOfType<OnlineFence>();
+        Assert.Equal(100f, fence.repairSlider.value);
+        Assert.Equal("", shell.Run("click OnlineFence.repairButton"));
+        Assert.Contains("18", UnityEngine.Object.FindObjectOfType<OnlineHome>().repaircostText.text);
+        shell.Run("click OnlineHome.repairyesButton");
+        Assert.Equal(200f, fence.health);
+        Assert.Equal(32, UnityEngine.Object.FindObjectOfType<OnlineHome>().GetZFHDJSON().wood);
+        shell.Run("click OnlineHome.CloseRepair");
+        Assert.Equal("200.0", UnityEngine.Object.FindObjectOfType<OnlineHome>().GetZFHDJSON().fncs[0].hp);
+    }
+}
+
+public class HomeRowsTests
+{
+    static Shell Night(Action<OnlineJSON.ZFHDJSON> change)
+    {
+        OnlineJSON json = Play.Component<OnlineJSON>();
+        json.Load();
+        json.GetZFHDJSON().isd = false;
+        change(json.GetZFHDJSON());
+        json.Save();
+        Shell shell = Shell.Start("OfflineHome");
+        shell.Wait(2f);
+        return shell;
+    }
+
+    static OnlineHome Home { get { return UnityEngine.Object.FindObjectOfType<OnlineHome>(); } }
+
+    static string Row(OnlineHome home, string itemType, bool trader)
+    {
+        var rows = Runtime.SceneObjects().SelectMany(g => g.GetComponents<OnlineTradeItem>()).ToList();
+        int n = rows.FindIndex(r => r.itemType == itemType && r.transform.parent == (trader ? home.traderContent : home.ourContent));
+        return "OnlineTradeItem#" + n;
+    }
+
+    [Fact]
+    public void TradeRowsPriceTheDealAndOnlyAFairOneGoesThrough()
+    {
+        Shell shell = Night(z => { z.trdr.food = 10; z.trdr.guns.Add(new OnlineJSON.OnlineGuns { gun = GunsData.GunType.AK47, own = "", hp = 80 }); });
+        OnlineHome home = Home;
+        shell.Run("click OnlineHome.ChangeOpen");
+        string food = Row(home, "Food", true), bullets = Row(home, "Bullets", false);
+        shell.Run("click " + food + ".Plus10");
+        shell.Run("click " + food + ".Plus");
+        Assert.Equal("10/10", home.traderContent.GetComponentsInChildren<OnlineTradeItem>().First(r => r.itemType == "Food").count.text);
+        Assert.False(home.tradeButton.enabled);
+        Assert.Contains("can't be pressed", shell.Run("click OnlineHome.MakeChange"));
+        for (int i = 0; i < 5; i++) shell.Run("click " + bullets + ".Plus10");
+        Assert.True(home.tradeButton.enabled);
+        shell.Run("click " + bullets + ".Minus10");
+        Assert.False(home.tradeButton.enabled);
+        shell.Run("click " + bullets + ".Plus10");
+        shell.Run("click OnlineHome.MakeChange");
+        Assert.Equal(150, home.GetZFHDJSON().blts);
+        Assert.Equal(20, home.GetZFHDJSON().food);
+        shell.Wait(0.1f);
+        string gun = Row(home, "AK-47", true);
+        Assert.Contains("80%", home.traderContent.GetComponentsInChildren<OnlineTradeItem>().First(r => r.itemType == "AK-47").itemName.text);
+        shell.Run("click " + gun + ".GunInfo");
+        Assert.True(home.guninfoPanel.activeSelf);
+        Assert.StartsWith("AK-47", home.guninfoName.text);
+    }
+
+    [Fact]
+    public void AZombieRowOpensItsFeeding()
+    {
+        Shell shell = Night(z =>
+        {
+            z.zgn = 1;
+            for (int i = 0; i < 3; i++) z.zmbs.Add(new OnlineJSON.OnlineZZ { id = "z" + i, skin = i, hp = "50.0", exp = "10.0", lvl = 1 });
+        });
+        OnlineHome home = Home;
+        shell.Run("click OnlineHome.ZombiesOpen");
+        Assert.Equal(3, home.zombieContent.childCount);
+        Assert.Equal("3/20", home.zombieCount.text);
+        shell.Run("click OnlineZombieItem#1.OpenZombieFeed");
+        Assert.True(home.zombiefeedPanel.activeSelf);
+        var food = home.zombiefeedContent.GetComponentsInChildren<OnlineZombieItem>().Select(z => z.zombieID).ToList();
+        Assert.Equal(new[] { "z0", "z2" }, food);
+    }
+
+    [Fact]
+    public void SwipePansTheCameraUnlessASurvivorIsMoved()
+    {
+        Shell shell = Night(z => { });
+        Transform cam = Camera.main.transform;
+        shell.Run("touch OnlineSwipe down 600 300");
+        shell.Run("touch OnlineSwipe drag 500 300");
+        Assert.Equal(2f, cam.position.x, 3);
+        shell.Run("click OnlineHome.OpenMove");
+        shell.Run("touch OnlineSwipe drag 400 300");
+        Assert.Equal(2f, cam.position.x, 3);
+        shell.Run("click OnlineHome.CloseMove");
+        shell.Run("touch OnlineSwipe drag 300 300");
+        Assert.Equal(4f, cam.position.x, 3);
+    }
+}
