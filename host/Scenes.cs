@@ -23,6 +23,7 @@ public static partial class Scenes
         Runtime.RegisterAsset(SpriteSet<PeopleData>());
         Runtime.RegisterAsset(SpriteSet<ZombieData>());
         Runtime.RegisterScene("Promo", Promo);
+        Runtime.RegisterScene("MainMenu", MainMenu);
         RegisterBase();
     }
 
@@ -93,12 +94,29 @@ public static partial class Scenes
 
     // ---------- scenes ----------
 
-    /// <summary>MainMenu's persistent object: tag "Loader", kept across scenes.</summary>
+    /// <summary>MainMenu's persistent object: tag "Loader", kept across scenes, with the consent panel of the ads.</summary>
     public static void LoaderObject()
     {
         GameObject g = Obj("Loader", typeof(Loader), typeof(Ads), typeof(FirebaseZFHD));
         g.tag = "Loader";
         UnityEngine.Object.DontDestroyOnLoad(g);
+        Ads ads = g.GetComponent<Ads>();
+        ads.gdprPanel = Child(ads, "gdprPanel", null);
+        Text consent = new GameObject("gdprText", typeof(Text)).GetComponent<Text>();
+        consent.text = "gdpr";
+        consent.transform.SetParent(ads.gdprPanel.transform, false);
+    }
+
+    /// <summary>The menu; the Loader object is made here once, and kept when the menu comes back.</summary>
+    static void MainMenu()
+    {
+        if (GameObject.FindGameObjectWithTag("Loader") == null) LoaderObject();
+        Obj("Save", typeof(OnlineJSON));
+        MainMenu menu = Obj("MainMenu", typeof(MainMenu)).GetComponent<MainMenu>();
+        Dress(menu);
+        foreach (string method in new[] { "PlayCampaign", "PlayOffline", "PlayOnline", "LogOut", "NickOK" })
+            Wire(Child(menu, method + "Button", typeof(Button)).GetComponent<Button>(), menu, method);
+        menu.countryDrop.transform.SetParent(menu.nickPanel.transform, false);
     }
 
     /// <summary>Zombies walk in from the left, one by one; parallax layers scroll behind them.</summary>
