@@ -179,6 +179,18 @@ public class HomeRowsTests
     }
 
     [Fact]
+    public void TheRewardedVideoGivesTheAwardOnceTheAdsAreConsentedTo()
+    {
+        Shell shell = Night(z => { });
+        shell.Run("click OnlineHome.AwardYes");
+        Assert.True(Home.warningPanel.activeSelf);
+        shell.Run("click Ads.SetGDPR true");
+        int before = Home.GetZFHDJSON().blts;
+        shell.Run("click OnlineHome.AwardYes");
+        Assert.True(Home.GetZFHDJSON().blts >= before + 10);
+    }
+
+    [Fact]
     public void SwipePansTheCameraUnlessASurvivorIsMoved()
     {
         Shell shell = Night(z => { });
