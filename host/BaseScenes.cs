@@ -7,15 +7,6 @@ using UnityEngine.UI;
 /// <summary>The base mode's scenes: Loading, OfflineHome/OnlineHome and OfflineRaid/OnlineRaid.</summary>
 public static partial class Scenes
 {
-    static void RegisterBase()
-    {
-        Runtime.RegisterScene("Loading", Loading);
-        Runtime.RegisterScene("OfflineHome", () => Home(true));
-        Runtime.RegisterScene("OnlineHome", () => Home(false));
-        Runtime.RegisterScene("OfflineRaid", () => Raid(true));
-        Runtime.RegisterScene("OnlineRaid", () => Raid(false));
-    }
-
     static void Loading()
     {
         Obj("Loading", typeof(Loading));

@@ -22,12 +22,31 @@ public static partial class Scenes
         Runtime.RegisterAsset(Load<CountriesData>("CountriesData.json", c => c.countrydata.ForEach(d => d.flag = Blank(d.code))));
         Runtime.RegisterAsset(SpriteSet<PeopleData>());
         Runtime.RegisterAsset(SpriteSet<ZombieData>());
-        Runtime.RegisterScene("Promo", Promo);
-        Runtime.RegisterScene("MainMenu", MainMenu);
-        RegisterBase();
+        Scene("Promo", Promo);
+        Scene("MainMenu", MainMenu);
+        Scene("Loading", Loading);
+        Scene("OfflineHome", () => Home(true));
+        Scene("OnlineHome", () => Home(false));
+        Scene("OfflineRaid", () => Raid(true));
+        Scene("OnlineRaid", () => Raid(false));
+        Scene("Scene1", Home1);
+        Scene("Raid", Raid1);
+        Scene("Battle", Battle1);
     }
 
     // ---------- helpers ----------
+
+    /// <summary>A scene of the table: its builder, then every game component dressed as a scene holds it.</summary>
+    static void Scene(string name, Action build)
+    {
+        Runtime.RegisterScene(name, () =>
+        {
+            build();
+            foreach (GameObject g in Runtime.AllObjects())
+                foreach (MonoBehaviour c in g.GetComponents<MonoBehaviour>().Where(c => c.GetType().Assembly == typeof(Loader).Assembly))
+                    Dress(c);
+        });
+    }
 
     static string AssetPath(string file) { return Path.Combine(AppContext.BaseDirectory, "assets", file); }
 

@@ -109,6 +109,13 @@ public class HomeHD : MonoBehaviour {
 
     private void Start ()
     {
+        // A first run, or the first home after a game over, has no player yet: one joins with a
+        // pistol, as a survivor joins at night.
+        if (string.IsNullOrEmpty (xml.zfhdxml.player.ID)) {
+            int head = Random.Range (0, 50);
+            xml.zfhdxml.player = new People () { Name = Names.GenerateName (), Head = head, Body = head, Legs = head, Health = 100, ID = Helpers.GenerateUniqueID (), isPlayer = true, inRaid = false };
+            xml.zfhdxml.guns.Add (new Guns () { Gun = GunsData.GunType.Makarov, Lvl = gamelvl, Owner = xml.zfhdxml.player.ID });
+        }
         int inraid = 0;
         if (xml.zfhdxml.player.inRaid)
             inraid++;

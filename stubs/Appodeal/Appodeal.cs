@@ -28,6 +28,8 @@ namespace AppodealAds.Unity.Api
         static int initialized;
         static IRewardedVideoAdListener rewardedListener;
 
+        static Appodeal() { UnityEngine.Runtime.Resetting += () => { initialized = 0; rewardedListener = null; }; }
+
         public static void initialize(string appKey, int adTypes, bool hasConsent)
         {
             initialized |= adTypes;

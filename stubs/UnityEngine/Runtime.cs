@@ -85,8 +85,12 @@ namespace UnityEngine
         }
 
         /// <summary>Forgets every object, scene and time: a fresh player, as for a new test.</summary>
+        /// <summary>Stand-ins of outside services forget their state with the player's.</summary>
+        public static event Action Resetting;
+
         public static void Reset()
         {
+            Resetting?.Invoke();
             foreach (GameObject g in objects) g.destroyed = true;
             objects.Clear(); awoken.Clear(); enabledCalled.Clear(); started.Clear(); toDestroy.Clear();
             pendingScene = null; pendingOperation = null; buildDepth = 0; SceneName = "";
@@ -98,6 +102,8 @@ namespace UnityEngine
         internal static void Register(GameObject g) { objects.Add(g); }
         internal static IEnumerable<GameObject> Objects() { return objects.Where(g => !g.destroyed && !g.isAsset).ToList(); }
         public static IEnumerable<GameObject> SceneObjects() { return Objects(); }
+        /// <summary>The scene's objects and the prefabs.</summary>
+        public static IEnumerable<GameObject> AllObjects() { return objects.Where(g => !g.destroyed).ToList(); }
 
         internal static IEnumerable<T> FindAll<T>(bool includeInactive)
         {

@@ -1,0 +1,109 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>The offline campaign's scenes: Scene1 (home), Raid and Battle.</summary>
+public static partial class Scenes
+{
+    static GameObject Trigger(GameObject g, string tag, int layer, float scale, Vector2 size, bool body)
+    {
+        g.tag = tag;
+        g.layer = layer;
+        g.transform.localScale = new Vector3(scale, scale, scale);
+        BoxCollider2D box = g.AddComponent<BoxCollider2D>();
+        box.size = size;
+        box.isTrigger = true;
+        if (body) g.AddComponent<Rigidbody2D>();
+        return g;
+    }
+
+    /// <summary>Objects named BulletsPlus, BulletsMinus, MedsPlus, MedsMinus: the held buttons of the raid's supplies.</summary>
+    static void HeldButtons(UI ui)
+    {
+        foreach (string name in new[] { "BulletsPlus", "BulletsMinus", "MedsPlus", "MedsMinus" })
+        {
+            GameObject b = new GameObject(name, typeof(Button), typeof(PlusMinus));
+            b.transform.SetParent(ui.raidchoosePanel.transform, false);
+            b.GetComponent<PlusMinus>().ui = ui;
+        }
+    }
+
+    /// <summary>Home by day and night: the player on the roof, three survivor places, pins and blocks, the wave.</summary>
+    static void Home1()
+    {
+        Obj("Save", typeof(XML));
+        MainCamera();
+        HomeHD home = Obj("HomeHD", typeof(HomeHD), typeof(AudioSource)).GetComponent<HomeHD>();
+        UI ui = Obj("UI", typeof(UI)).GetComponent<UI>();
+        home.ui = ui;
+        ui.homeHD = home;
+        home.pins = Trigger(Obj("pins", typeof(PinsHD)), "Pins", 0, 1f, new Vector2(1f, 1.5f), false);
+        home.pins.transform.position = new Vector3(-4f, -4f, 0);
+        home.pins.SetActive(false);
+        home.blocks = Trigger(Obj("blocks", typeof(BlocksHD)), "Block", 0, 1f, new Vector2(1f, 2f), false);
+        home.blocks.transform.position = new Vector3(0f, -3.9f, 0);
+        home.blocks.SetActive(false);
+        home.survs = Enumerable.Range(0, 3).Select(i =>
+        {
+            GameObject s = Trigger(Obj("surv" + i, typeof(SurvControllerHD)), "Surv", 10, 0.2f, new Vector2(4f, 8f), false);
+            s.transform.position = new Vector3(3f + 0.8f * i, -3.9f, 0);
+            s.SetActive(false);
+            return s.GetComponent<SurvControllerHD>();
+        }).ToArray();
+        GameObject player = Obj("player", typeof(PlayerControllerHD));
+        player.transform.position = new Vector3(5f, -1.5f, 0);
+        player.SetActive(false);
+        home.player = player.GetComponent<PlayerControllerHD>();
+        home.zombiePrefabs = Enumerable.Range(0, 3).Select(i => Trigger(Prefab("Zombie" + i, "Enemy", typeof(EnemyControllerHD)), "Enemy", 12, 0.2f, new Vector2(4f, 8f), true)).ToArray();
+        foreach (GameObject z in home.zombiePrefabs) z.GetComponent<EnemyControllerHD>().MoveSpeed = 0.5f;
+        home.deadPrefab = Prefab("deadPrefab", "Untagged", typeof(DeadSurv));
+        home.gameoverPanel = Child(home, "gameoverPanel", typeof(GameOverHD));
+        home.gameoverPanel.SetActive(false);
+        ui.survItem = Prefab("survItem", "Untagged", typeof(SurvItemHD));
+        ui.gunItem = Prefab("gunItem", "Untagged", typeof(GunItemHD));
+        ui.raidItem1 = Prefab("raidItem1", "Untagged", typeof(RaidItem1HD));
+        ui.raidItem2 = Prefab("raidItem2", "Untagged", typeof(RaidItem2HD));
+        Dress(home, 3);
+        Dress(ui);
+        HeldButtons(ui);
+        // The home's buttons open the UI's panels.
+        Wire(home.buildButton, ui, "BuildOpen");
+        Wire(home.survsButton, ui, "SurvsOpen");
+        Wire(home.gunsButton, ui, "GunsOpen");
+        Wire(home.changeButton, ui, "ChangeOpen");
+        Wire(home.raidButton, ui, "RaidOpen");
+        for (int i = 1; i <= 12; i++) WireButtons(ui, "build" + i + "Button", "Build" + i);
+        WireButtons(ui, "changemakeButton", "MakeChange", "gunsUpgrade", "UpgradeGun");
+    }
+
+    /// <summary>The raid: a map of houses; inside one, the survivors and the house's zombies.</summary>
+    static void Raid1()
+    {
+        Obj("Save", typeof(XML));
+        MainCamera();
+        RaidHD raid = Obj("RaidHD", typeof(RaidHD), typeof(RoomCheck), typeof(AudioSource)).GetComponent<RaidHD>();
+        raid.survPrefab = Trigger(Prefab("Survivor", "Surv", typeof(SurvControllerRaidHD)), "Surv", 10, 0.2f, new Vector2(4f, 8f), false);
+        raid.zombiePrefab = Trigger(Prefab("Zombie", "Enemy", typeof(EnemyControllerRaidHD)), "Enemy", 12, 0.2f, new Vector2(4f, 8f), true);
+        raid.housePrefab = Prefab("housePrefab", "Untagged", typeof(RaidHouse), typeof(Button));
+        raid.raidtile = Prefab("raidtile", "Untagged", typeof(SurvItemHD));
+        raid.mebeldown = Enumerable.Range(0, 4).Select(i => Prefab("mebeldown" + i, "Mebel")).ToArray();
+        raid.mebeltop = Enumerable.Range(0, 4).Select(i => Prefab("mebeltop" + i, "Mebel")).ToArray();
+        Dress(raid, 4);
+        raid.mapPanel.SetActive(true);
+    }
+
+    /// <summary>The meeting with another group: both sides' fighters and the end check.</summary>
+    static void Battle1()
+    {
+        Obj("Save", typeof(XML));
+        MainCamera();
+        BattleHD battle = Obj("BattleHD", typeof(BattleHD), typeof(BattleCheck), typeof(AudioSource)).GetComponent<BattleHD>();
+        battle.survPrefabs = Enumerable.Range(0, 3).Select(i => Prefab("Survivor" + i, "Surv", typeof(SurvControllerBattleHD), typeof(BoxCollider2D))).ToArray();
+        battle.enemyPrefabs = Enumerable.Range(0, 3).Select(i => Prefab("Enemy" + i, "Enemy", typeof(EnemyControllerBattleHD), typeof(BoxCollider2D))).ToArray();
+        foreach (GameObject e in battle.enemyPrefabs) e.layer = 12;
+        foreach (GameObject s in battle.survPrefabs) s.layer = 10;
+        battle.gameoverPanel = Child(battle, "gameoverPanel", null);
+        Dress(battle, 4);
+    }
+}
