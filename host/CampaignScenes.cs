@@ -24,7 +24,7 @@ public static partial class Scenes
         foreach (string name in new[] { "BulletsPlus", "BulletsMinus", "MedsPlus", "MedsMinus" })
         {
             GameObject b = new GameObject(name, typeof(Button), typeof(PlusMinus));
-            b.transform.SetParent(ui.raidchoosePanel.transform, false);
+            b.transform.SetParent(ui.raidPanel.transform, false);
             b.GetComponent<PlusMinus>().ui = ui;
         }
     }
@@ -74,6 +74,14 @@ public static partial class Scenes
         Wire(home.changeButton, ui, "ChangeOpen");
         Wire(home.raidButton, ui, "RaidOpen");
         for (int i = 1; i <= 12; i++) WireButtons(ui, "build" + i + "Button", "Build" + i);
+        ui.ourDrop.onValueChanged.AddListener(v => ui.ChangeOnChange());
+        ui.ourcountDrop.onValueChanged.AddListener(v => ui.ChangeCalculate());
+        ui.otherDrop.onValueChanged.AddListener(v => ui.ChangeCalculate());
+        ui.gunsDrop.onValueChanged.AddListener(v => ui.ChangeGun());
+        ui.musicSlider.onValueChanged.AddListener(v => ui.VolumeMusic());
+        ui.sfxSlider.onValueChanged.AddListener(v => ui.VolumeSFX());
+        ToggleGroup hours = ui.raidPanel.AddComponent<ToggleGroup>();
+        foreach (Toggle t in new[] { ui.raidH2, ui.raidH4, ui.raidH6 }) t.group = hours;
         WireButtons(ui, "changemakeButton", "MakeChange", "gunsUpgrade", "UpgradeGun");
     }
 

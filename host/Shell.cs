@@ -159,6 +159,7 @@ public class Shell
     {
         string[] words = spec.Split(' ');
         Component target = Find(words[0]);
+        if (!target.gameObject.activeInHierarchy) return "(" + words[0] + " is hidden)";
         var data = new PointerEventData(EventSystem.current);
         if (words.Length >= 4) data.position = new Vector2(float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
         data.delta = data.position - lastPointer;

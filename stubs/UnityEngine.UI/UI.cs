@@ -130,7 +130,21 @@ namespace UnityEngine.UI
         public class DropdownEvent : UnityEvent<int> { }
         int val;
         public List<OptionData> options { get; set; } = new List<OptionData>();
-        public Text captionText { get; set; }
+        Text caption;
+        /// <summary>The widget's own caption, a child Text as the widget's prefab holds it.</summary>
+        public Text captionText
+        {
+            get
+            {
+                if (caption == null)
+                {
+                    caption = new GameObject("Label", typeof(Text)).GetComponent<Text>();
+                    caption.transform.SetParent(transform, false);
+                }
+                return caption;
+            }
+            set { caption = value; }
+        }
         public Image captionImage { get; set; }
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
         public int value
@@ -153,7 +167,7 @@ namespace UnityEngine.UI
         public void RefreshShownValue()
         {
             OptionData o = val < options.Count ? options[val] : null;
-            if (captionText != null) captionText.text = o?.text ?? "";
+            if (gameObject != null) captionText.text = o?.text ?? "";
             if (captionImage != null) captionImage.sprite = o?.image;
         }
     }

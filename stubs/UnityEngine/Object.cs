@@ -64,7 +64,8 @@ namespace UnityEngine
         {
             this.name = name;
             assetRoot = asset;
-            components.Add(new Transform { gameObject = this });
+            // A RectTransform serves both the world and the UI objects.
+            components.Add(new RectTransform { gameObject = this });
             Runtime.Register(this);
         }
         public GameObject(string name, params Type[] types) : this(name)
