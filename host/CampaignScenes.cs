@@ -93,6 +93,7 @@ public static partial class Scenes
         RaidHD raid = Obj("RaidHD", typeof(RaidHD), typeof(RoomCheck), typeof(AudioSource)).GetComponent<RaidHD>();
         raid.survPrefab = Trigger(Prefab("Survivor", "Surv", typeof(SurvControllerRaidHD)), "Surv", 10, 0.2f, new Vector2(4f, 8f), false);
         raid.zombiePrefab = Trigger(Prefab("Zombie", "Enemy", typeof(EnemyControllerRaidHD)), "Enemy", 12, 0.2f, new Vector2(4f, 8f), true);
+        raid.zombiePrefab.GetComponent<EnemyControllerRaidHD>().MoveSpeed = 0.5f;
         raid.housePrefab = Prefab("housePrefab", "Untagged", typeof(RaidHouse), typeof(Button));
         raid.raidtile = Prefab("raidtile", "Untagged", typeof(SurvItemHD));
         raid.mebeldown = Enumerable.Range(0, 4).Select(i => Prefab("mebeldown" + i, "Mebel")).ToArray();

@@ -442,7 +442,7 @@ public class RaidHD : MonoBehaviour
                     // gamelvl up to gamelvl + 2.
                     if (freebeds > 0) {
                         awardsurvname = Names.GenerateName();
-                        awardsurvskin = UnityEngine.Random.Range(1, 51);
+                        awardsurvskin = UnityEngine.Random.Range(0, 50);
                         awardgun = GunsArray[UnityEngine.Random.Range(0, GunsArray.Length)];
                         awardgunlvl = UnityEngine.Random.Range(gamelvl, gamelvl + 3);
                     }            
@@ -458,7 +458,7 @@ public class RaidHD : MonoBehaviour
                     awardmeds = UnityEngine.Random.Range(0, 2);      
                     if (freebeds > 0) {
                         awardsurvname = Names.GenerateName();
-                        awardsurvskin = UnityEngine.Random.Range(1, 51);
+                        awardsurvskin = UnityEngine.Random.Range(0, 50);
                         awardgun = GunsArray[UnityEngine.Random.Range(0, GunsArray.Length)];
                         awardgunlvl = UnityEngine.Random.Range(gamelvl, gamelvl + 3);
                     }           
@@ -474,7 +474,7 @@ public class RaidHD : MonoBehaviour
                     awardmeds = UnityEngine.Random.Range(0, 2);  
                     if (freebeds > 0) {
                         awardsurvname = Names.GenerateName();
-                        awardsurvskin = UnityEngine.Random.Range(1, 51);
+                        awardsurvskin = UnityEngine.Random.Range(0, 50);
                         awardgun = GunsArray[UnityEngine.Random.Range(0, GunsArray.Length)];        
                         awardgunlvl = UnityEngine.Random.Range(gamelvl, gamelvl + 3);
                     }     

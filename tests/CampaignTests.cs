@@ -176,3 +176,250 @@ public class CampaignHomeTests
         Assert.Equal("Raid", Runtime.SceneName);
     }
 }
+
+public class CampaignPanelsTests
+{
+    static HomeHD Home { get { return Object.FindObjectOfType<HomeHD>(); } }
+    static UI Ui { get { return Object.FindObjectOfType<UI>(); } }
+    static ZFHDXML Save { get { return Object.FindObjectOfType<XML>().zfhdxml; } }
+
+    static Shell Night()
+    {
+        Shell shell = CampaignTests.Start("Scene1", z => { z.isDay = false; z.actions = 1; });
+        shell.Wait(1.5f);
+        return shell;
+    }
+
+    [Fact]
+    public void ARandomEventShowsItsPanelAndCloses()
+    {
+        Shell shell = Night();
+        for (int i = 0; i < 20 && !Home.eventPanel.activeSelf; i++) shell.Run("click HomeHD.RandomEvent");
+        Assert.True(Home.eventPanel.activeSelf);
+        Assert.NotEqual("", Home.eventInfo.text);
+        shell.Run("click HomeHD.EventClose");
+        Assert.False(Home.eventPanel.activeSelf);
+    }
+
+    [Fact]
+    public void SpeedCyclesAndPauseKeepsTheVolumes()
+    {
+        Shell shell = Night();
+        shell.Run("click HomeHD.ChangeSpeed");
+        shell.Run("click HomeHD.ChangeSpeed");
+        Assert.Equal(4f, Time.timeScale);
+        shell.Run("click HomeHD.DefaultSpeed");
+        Assert.Equal(1f, Time.timeScale);
+        shell.Run("click UI.PauseOpen");
+        Assert.Equal(0f, Time.timeScale);
+        shell.Run("set UI.musicSlider 0.5");
+        Ui.musicMixer.GetFloat("Vol", out float vol);
+        Assert.Equal(20 * Mathf.Log10(0.25f), vol, 3);
+        shell.Run("set UI.sfxSlider 0.1");
+        Ui.sfxMixer.GetFloat("Vol", out vol);
+        Assert.Equal(-40f, vol, 3);
+        shell.Run("click UI.PauseClose");
+        Assert.Equal((1f, 0.5f, 0.1f), (Time.timeScale, PlayerPrefs.GetFloat("MusicVol"), PlayerPrefs.GetFloat("SFXVol")));
+        shell.Run("click UI.QuitOpen");
+        shell.Run("click UI.QuitNo");
+        Assert.False(Ui.quitPanel.activeSelf);
+        shell.Run("click UI.QuitYes");
+        shell.Wait(1f);
+        Assert.Equal("MainMenu", Runtime.SceneName);
+    }
+
+    [Fact]
+    public void TheAwardComesFromTheRewardedVideo()
+    {
+        Shell shell = Night();
+        int before = Save.bullets;
+        shell.Run("click UI.AwardOpen");
+        shell.Run("click UI.AwardNo");
+        Assert.False(Ui.awardaskPanel.activeSelf);
+        shell.Run("click UI.AwardYes");
+        Assert.True(Ui.awardPanel.activeSelf);
+        Assert.Equal(before + int.Parse(Ui.awardBullets.text), Save.bullets);
+        shell.Run("click UI.AwardClose");
+        Assert.False(Ui.awardPanel.activeSelf);
+    }
+
+    [Fact]
+    public void GameOverScoresTheRunKeepsTheTotalsAndShares()
+    {
+        Shell shell = CampaignTests.Start("Scene1", z => { z.isDay = false; z.day = 5; z.killed = 40; z.dead = 2; z.highscore = 100; z.totalkilled = 7; });
+        shell.Wait(1.5f);
+        Home.gameoverPanel.GetComponent<GameOverHD>().reason = "Zombie";
+        Home.gameoverPanel.SetActive(true);
+        shell.Wait(0.1f);
+        GameOverHD over = Home.gameoverPanel.GetComponent<GameOverHD>();
+        Assert.Equal("totalscore: 190", over.score.text);
+        Assert.Equal("eatbrains", over.info.text);
+        Assert.True(over.highscore.enabled);
+        Assert.Equal((190, 47, 1), (Save.highscore, Save.totalkilled, Save.day));
+        var output = new System.IO.StringWriter();
+        Console.SetOut(output);
+        shell.Run("click GameOverHD.DoShare");
+        shell.Wait(0.1f);
+        Console.SetOut(new System.IO.StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+        Assert.True(File.Exists(Path.Combine(Application.dataPath, "shared.png")));
+        Assert.Contains("startActivity", output.ToString());
+        Assert.Contains("sharetext 190", output.ToString());
+        shell.Run("click GameOverHD.GotoMain");
+        shell.Wait(1f);
+        Assert.Equal("MainMenu", Runtime.SceneName);
+    }
+}
+
+public class CampaignRaidTests
+{
+    static RaidHD Raid { get { return Object.FindObjectOfType<RaidHD>(); } }
+    static BattleHD Battle { get { return Object.FindObjectOfType<BattleHD>(); } }
+    static ZFHDXML Save { get { return Object.FindObjectOfType<XML>().zfhdxml; } }
+
+    static Shell Start(string scene, int time)
+    {
+        Shell shell = CampaignTests.Start(scene, z =>
+        {
+            z.isDay = false;
+            z.raidcurrenttime = time;
+            z.raidbullets = 300;
+            z.raidmedkits = 2;
+            z.player.inRaid = true;
+            z.people[0].inRaid = true;
+        }, GunsData.GunType.M16);
+        shell.Wait(0.5f);
+        return shell;
+    }
+
+    [Fact]
+    public void AHouseIsFoughtThroughAndItsLootAndTheTimeCounted()
+    {
+        UnityEngine.Random.InitState(3);
+        Shell shell = Start("Raid", 2);
+        Assert.Equal(6, Object.FindObjectsOfType<RaidHouse>().Length);
+        Assert.Equal("2", Raid.timetext.text);
+        shell.Run("click RaidHouse#0.InDaHouse");
+        Assert.True(Play.Tagged("Enemy").Length >= 5);
+        Assert.Equal(2, Play.Tagged("Surv").Length);
+        Assert.Equal(1, Save.raidcurrenttime);
+        for (int i = 0; i < 30 && !Raid.completePanel.activeSelf; i++) shell.Wait(5f);
+        Assert.True(Raid.completePanel.activeSelf);
+        Assert.True(Raid.mapPanel.activeSelf);
+        Assert.True(Save.raidbullets < 300 + int.Parse(Raid.fbullets.text));
+        shell.Run("click RaidHD.CloseRaidResults");
+        shell.Run("click RaidHouse#1.InDaHouse");
+        shell.Wait(1f);
+        shell.Run("click RaidHouse#2.InDaHouse");
+        Assert.True(Raid.warningPanel.activeSelf || Save.raidcurrenttime == 0);
+    }
+
+    [Fact]
+    public void GoingHomeBringsTheLootHomeOrMeetsAnotherGroup()
+    {
+        Shell shell = Start("Raid", 0);
+        shell.Run("click RaidHD.GoHome");
+        shell.Wait(1f);
+        Assert.Contains(Runtime.SceneName, new[] { "Scene1", "Battle" });
+    }
+
+    [Fact]
+    public void TheBattleIsFoughtToAResult()
+    {
+        UnityEngine.Random.InitState(7);
+        Shell shell = Start("Battle", 0);
+        Assert.Equal(2, Object.FindObjectsOfType<SurvControllerBattleHD>().Length);
+        Assert.True(Object.FindObjectsOfType<EnemyControllerBattleHD>().Length > 0);
+        Assert.True(Battle.friendsPanel.activeSelf || Battle.enemiesPanel.activeSelf);
+        shell.Run("click BattleHD.StartFight");
+        for (int i = 0; i < 30 && !Battle.resultsPanel.activeSelf && !Battle.gameoverPanel.activeSelf; i++) shell.Wait(5f);
+        if (Battle.resultsPanel.activeSelf)
+        {
+            shell.Run("click BattleHD.GoHome");
+            shell.Wait(1f);
+            Assert.Equal("Scene1", Runtime.SceneName);
+        }
+        else
+        {
+            // The player fell: the game is over.
+            Assert.Equal(0f, Time.timeScale);
+            shell.Run("click BattleHD.GotoMain");
+            shell.Wait(1f);
+            Assert.Equal("MainMenu", Runtime.SceneName);
+        }
+    }
+
+    [Fact]
+    public void PayingTheOtherGroupCostsTheSuppliesTheyAsk()
+    {
+        for (int seed = 0; ; seed++)
+        {
+            UnityEngine.Random.InitState(seed);
+            Shell shell = Start("Battle", 0);
+            if (!Battle.enemiesPanel.activeSelf) continue;
+            int asked = int.Parse(Battle.requestbullets.text);
+            shell.Run("click BattleHD.Pay");
+            Assert.Equal(300 - asked, Save.raidbullets);
+            shell.Wait(1f);
+            Assert.Equal("Scene1", Runtime.SceneName);
+            break;
+        }
+    }
+
+    [Fact]
+    public void AFriendlyGroupTradesAGunForSupplies()
+    {
+        for (int seed = 0; ; seed++)
+        {
+            UnityEngine.Random.InitState(seed);
+            Shell shell = Start("Battle", 0);
+            if (!Battle.friendsPanel.activeSelf) continue;
+            shell.Run("click BattleHD.LoadChange");
+            Assert.True(Battle.changePanel.activeSelf);
+            int price = int.Parse(Battle.chbullets.text);
+            shell.Run("click BattleHD.ChangeNo");
+            Assert.True(Battle.friendsPanel.activeSelf);
+            shell.Run("click BattleHD.LoadChange");
+            Assert.Equal(price, int.Parse(Battle.chbullets.text));
+            shell.Run("click BattleHD.ChangeYes");
+            Assert.Equal(300 - price, Save.raidbullets);
+            Assert.Single(Save.guns, g => g.Owner == "RAID");
+            Assert.Contains("can't be pressed", shell.Run("click BattleHD.changebutton"));
+            break;
+        }
+    }
+
+    [Fact]
+    public void TheRaidAndTheBattleShareAPicture()
+    {
+        var output = new System.IO.StringWriter();
+        Console.SetOut(output);
+        Shell shell = Start("Raid", 1);
+        shell.Run("click RaidHD.DoShare");
+        Assert.True(File.Exists(Path.Combine(Application.dataPath, "shared.png")));
+        shell = Start("Battle", 0);
+        File.Delete(Path.Combine(Application.dataPath, "shared.png"));
+        shell.Run("click BattleHD.DoShare");
+        shell.Wait(0.1f);
+        Console.SetOut(new System.IO.StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+        Assert.True(File.Exists(Path.Combine(Application.dataPath, "shared.png")));
+        Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(output.ToString(), "startActivity|\\[share\\]").Count);
+    }
+}
+
+public class CampaignDefenceTests
+{
+    [Fact]
+    public void ZombiesBreakThePinsAndBlocksAndHurtTheSurvivors()
+    {
+        UnityEngine.Random.InitState(2);
+        Shell shell = CampaignTests.Start("Scene1", z => { z.bullets = 0; z.pinsHealth = 100; z.blocksHealth = 150; z.medkits = 0; }, GunsData.GunType.Glock);
+        HomeHD home = Object.FindObjectOfType<HomeHD>();
+        SurvControllerHD surv = home.survs[0];
+        shell.Wait(20f);
+        Assert.False(home.pins.activeSelf);
+        shell.Wait(40f);
+        ZFHDXML save = Object.FindObjectOfType<XML>().zfhdxml;
+        Assert.False(home.blocks.activeSelf);
+        Assert.True(surv.Health < 100 || save.dead > 0 || home.gameoverPanel.activeSelf);
+    }
+}

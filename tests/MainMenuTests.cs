@@ -35,6 +35,8 @@ public class MainMenuTests
         shell.Run("click MainMenu.PlayCampaign");
         shell.Wait(0.1f);
         Assert.Equal(("Loading", Loader.LevelType.Home), (Runtime.SceneName, Loader.leveltype));
+        shell.Wait(1f);
+        Assert.Equal("Scene1", Runtime.SceneName);
         shell = Shell.Start("MainMenu");
         shell.Wait(0.2f);
         shell.Run("click MainMenu.PlayOffline");

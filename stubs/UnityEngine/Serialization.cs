@@ -80,11 +80,14 @@ namespace UnityEngine
         static Object Blank(Type t, string name, Component owner)
         {
             if (typeof(ScriptableObject).IsAssignableFrom(t)) return Runtime.Asset(t);
-            if (t == typeof(Sprite)) return new Sprite { name = name };
-            if (t == typeof(AudioClip)) return new AudioClip { name = name };
-            if (t == typeof(Material)) return new Material { name = name };
-            if (t == typeof(Font)) return new Font { name = name };
-            if (typeof(Component).IsAssignableFrom(t) && t != typeof(Transform))
+            if (!typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
+            {
+                // An asset: a blank sprite, clip, material, font or mixer named after the field.
+                Object asset = (Object)Activator.CreateInstance(t);
+                asset.name = name;
+                return asset;
+            }
+            if (typeof(Component).IsAssignableFrom(t) && !typeof(Transform).IsAssignableFrom(t))
             {
                 // The object's own component of that type, as for coll, anim or sound.
                 Component own = owner.gameObject.GetComponent(t);
@@ -102,7 +105,7 @@ namespace UnityEngine
                 GameObject g = new GameObject(name, IsPrefabName(name));
                 if (!g.isAsset) g.transform.SetParent(owner.transform, false);
                 if (t == typeof(GameObject)) { g.active = IsPrefabName(name); return g; }
-                if (t == typeof(Transform)) return g.transform;
+                if (typeof(Transform).IsAssignableFrom(t)) return g.transform;
                 return g.AddComponent(t);
             }
             return null;
