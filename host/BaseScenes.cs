@@ -163,6 +163,8 @@ public static partial class Scenes
         home.generator = Generator(false);
         BoxCollider2D room = Obj("roomCollider", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
         room.isTrigger = true;
+        // The rooms' area: its offset and size grow upwards with the rooms built.
+        room.transform.position = new Vector3(13f, -5f, 0);
         home.roomCollider = room;
         home.rooms = Enumerable.Range(0, 8).Select(i => Child(home, "room" + i, null)).ToArray();
         home.rooms[0].SetActive(true);
@@ -175,6 +177,26 @@ public static partial class Scenes
         lottery.items = Enumerable.Range(0, 11).Select(i => Child(lottery, "lotteryItem" + i, typeof(OnlineLotteryItem)).GetComponent<OnlineLotteryItem>()).ToArray();
         Child(lottery, "Spin", typeof(OnlineLotterySpin)).GetComponent<OnlineLotterySpin>().lottery = lottery;
         Dress(lottery, 7);
+        // The wheel: its items round a circle, the win point at the top; an item's count reads 0 until it holds one.
+        for (int i = 0; i < lottery.items.Length; i++)
+        {
+            float a = Mathf.PI / 2 + i * 2 * Mathf.PI / lottery.items.Length;
+            AutoFill.Fill(lottery.items[i]);
+            lottery.items[i].gunIcon.transform.position = new Vector3(Mathf.Cos(a), Mathf.Sin(a), 0);
+            lottery.items[i].resCount.text = "0";
+        }
+        lottery.winPoint.position = new Vector3(0, 1.2f, 0);
+        foreach (string stat in new[] { "ST", "HP", "LV" })
+        {
+            GameObject plus = (GameObject)typeof(OnlineHome).GetField("people" + stat + "plus").GetValue(home);
+            GameObject b = new GameObject("Upgrade" + stat, typeof(Button));
+            b.transform.SetParent(plus.transform, false);
+            Wire(b.GetComponent<Button>(), home, "Upgrade" + stat);
+        }
+        home.battleBulletsSlider.onValueChanged.AddListener(v => home.BattleBulletsChange());
+        home.battleMedsSlider.onValueChanged.AddListener(v => home.BattleMedkitsChange());
+        home.musicSlider.onValueChanged.AddListener(v => home.VolumeMusic());
+        home.sfxSlider.onValueChanged.AddListener(v => home.VolumeSFX());
         WireButtons(home, "tradeButton", "MakeChange", "battleButton", "OpenBattle", "buildButton", "BuildOpen",
             "moveButton", "OpenMove", "repairButton", "OpenRepair", "changeButton", "ChangeOpen", "raidButton", "RaidOpen",
             "peopleButton", "PeopleOpen", "zombiesButton", "ZombiesOpen", "ratingButton", "RatingsOpen",
@@ -183,6 +205,8 @@ public static partial class Scenes
             "buildfilterButton", "BuildFilter", "buildverstakButton", "BuildVerstak", "buildbullets50Button", "BuildBullets50",
             "buildbullets100Button", "BuildBullets100", "buildgeneratorButton", "BuildGenerator", "buildcarButton", "BuildCar",
             "buildsafeButton", "BuildSafe", "buildgen2Button", "BuildGenerator2");
+        string[] fences = { "mina", "provoloka", "woodwall", "stonewall", "metalwall", "zhbwall", "electrowall", "koster", "turret" };
+        for (int i = 0; i < fences.Length; i++) Wire((Button)typeof(OnlineHome).GetField("build" + fences[i] + "Button").GetValue(home), home, "BuildFence", i.ToString());
     }
 
     /// <summary>The raid's map: houses with their zombies, opponents' houses, the zombie hunt, trader and gunner.</summary>

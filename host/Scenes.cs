@@ -12,7 +12,7 @@ using UnityEngine.UI;
 /// </summary>
 public static partial class Scenes
 {
-    static readonly List<(Button button, Component target, string method)> wiring = new List<(Button, Component, string)>();
+    static readonly List<(Button button, Component target, string method, string arg)> wiring = new List<(Button, Component, string, string)>();
 
     public static void Register()
     {
@@ -96,17 +96,21 @@ public static partial class Scenes
         return g;
     }
 
-    /// <summary>A button in the scene whose onClick calls target's public method.</summary>
-    public static Button Wire(Button button, Component target, string method)
+    /// <summary>A button in the scene whose onClick calls target's public method, with its argument if it takes one.</summary>
+    public static Button Wire(Button button, Component target, string method, string arg = null)
     {
-        wiring.Add((button, target, method));
-        button.onClick.AddListener(() => target.GetType().GetMethod(method, Type.EmptyTypes)?.Invoke(target, null));
+        wiring.Add((button, target, method, arg));
+        button.onClick.AddListener(() =>
+        {
+            var m = target.GetType().GetMethods().First(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+            m.Invoke(target, arg == null ? null : new object[] { Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) });
+        });
         return button;
     }
 
-    public static List<Button> WiredTo(Component target, string method)
+    public static List<Button> WiredTo(Component target, string method, string arg)
     {
-        return wiring.Where(w => w.button && w.target == target && w.method == method).Select(w => w.button).ToList();
+        return wiring.Where(w => w.button && w.target == target && w.method == method && (w.arg == null || w.arg == arg)).Select(w => w.button).ToList();
     }
 
     public static void Message(Component c, string method) { Runtime.Call(c, method); }

@@ -113,7 +113,7 @@ public class Shell
             button.onClick.Invoke();
             return "";
         }
-        List<Button> wired = Scenes.WiredTo(target, method);
+        List<Button> wired = Scenes.WiredTo(target, method, words.Length > 1 ? words[1] : null);
         if (wired.Count > 0 && !wired.Any(CanPress)) return "(the button for " + method + " can't be pressed)";
         string[] given = words.Length > 1 ? words[1].Split(' ') : new string[0];
         MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)

@@ -11,7 +11,7 @@ using Random = UnityEngine.Random;
 public class BaseTests
 {
     /// <summary>A local save made by the game's first run, changed as the test needs, then the scene.</summary>
-    static Shell StartWith(string scene, Action<OnlineJSON.ZFHDJSON> change)
+    public static Shell StartWith(string scene, Action<OnlineJSON.ZFHDJSON> change)
     {
         OnlineJSON json = Play.Component<OnlineJSON>();
         json.Load();
