@@ -171,6 +171,8 @@ public static partial class Scenes
         home.zagons = Enumerable.Range(0, 2).Select(i => Child(home, "zagon" + i, null)).ToArray();
         Dress(home);
         home.topPanel.SetActive(true);
+        // The brigade's list outlives its panel: GotoBattle reads it after the panel closes.
+        home.battlePeopleContent.SetParent(home.battlePanel.transform, false);
         OnlineLottery lottery = home.lotteryWheelPanel.AddComponent<OnlineLottery>();
         home.lottery = lottery;
         lottery.home = home;

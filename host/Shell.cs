@@ -113,6 +113,8 @@ public class Shell
             button.onClick.Invoke();
             return "";
         }
+        // A store's callback, not a button: no store exists here, so only a test calls it.
+        if (method == "BuyProduct") throw new ArgumentException("BuyProduct is a store's callback, not a button");
         List<Button> wired = Scenes.WiredTo(target, method, words.Length > 1 ? words[1] : null);
         if (wired.Count > 0 && !wired.Any(CanPress)) return "(the button for " + method + " can't be pressed)";
         string[] given = words.Length > 1 ? words[1].Split(' ') : new string[0];

@@ -2915,7 +2915,7 @@ public class OnlineHome : MonoBehaviour
             for (int i = ratingCache.Count - 1; i >= 0; i--)
             {
                 OnlineRatingItem item = Instantiate(ratingItem, ratingContent).GetComponent<OnlineRatingItem>();
-                item.place.text = (20 - i).ToString() + ".";
+                item.place.text = (ratingCache.Count - i).ToString() + ".";
                 item.flag.sprite = countriesData.countrydata[ratingCache[i].cntr].flag;
                 item.nick.text = ratingCache[i].nick;
                 item.rating.text = ratingCache[i].sc.ToString();
@@ -3052,7 +3052,7 @@ public class OnlineHome : MonoBehaviour
     }
 
     /// <summary>
-    /// The save is parsed before the error check. If the read failed, the parse may fail as well.
+    /// The save is parsed only once the read has succeeded.
     /// </summary>
     IEnumerator DataLoad()
     {
@@ -3063,7 +3063,6 @@ public class OnlineHome : MonoBehaviour
         {
             yield return new WaitForEndOfFrame();
         }
-        zfhdjson = JsonUtility.FromJson<OnlineJSON.ZFHDJSON>(firebase.snapshot.GetRawJsonValue());
 
         uianim.SetTrigger("WaitStop");
         if (firebase.haveErrors)
@@ -3073,6 +3072,7 @@ public class OnlineHome : MonoBehaviour
         }
         else
         {
+            zfhdjson = JsonUtility.FromJson<OnlineJSON.ZFHDJSON>(firebase.snapshot.GetRawJsonValue());
             LateStart();
         }
     }

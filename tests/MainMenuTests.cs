@@ -46,7 +46,7 @@ public class MainMenuTests
         Assert.Single(GameObject.FindGameObjectsWithTag("Loader"));
     }
 
-    static void SignIn(Shell shell, string email, string password)
+    public static void SignIn(Shell shell, string email, string password)
     {
         shell.Run("set MainMenu.emailField " + email);
         shell.Run("set MainMenu.passField " + password);

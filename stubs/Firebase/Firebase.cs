@@ -42,6 +42,16 @@ namespace Firebase
             }
         }
 
+        /// <summary>A database call: a store that can't be read or written fails the task, as a lost connection does.</summary>
+        internal static Task<T> Call<T>(Func<JsonObject, T> action, bool write)
+        {
+            try { return Task.FromResult(Use(action, write)); }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is JsonException)
+            {
+                return Task.FromException<T>(new FirebaseException(1, "The database could not be reached: " + e.Message));
+            }
+        }
+
         internal static JsonObject Section(JsonObject root, string name)
         {
             if (!(root[name] is JsonObject o)) root[name] = o = new JsonObject();
@@ -77,17 +87,34 @@ namespace Firebase.Auth
     {
         public static FirebaseAuth DefaultInstance { get; } = new FirebaseAuth();
 
+        FirebaseUser current;
+        bool known;
+
+        FirebaseAuth() { UnityEngine.Runtime.Resetting += () => { current = null; known = false; }; }
+
+        /// <summary>Kept in memory once known, as the SDK keeps its session; a new start reads it from the store.</summary>
         public FirebaseUser CurrentUser
         {
             get
             {
-                return Store.Use(root =>
+                if (!known)
                 {
-                    string uid = (string)root["session"];
-                    JsonObject accounts = Store.Section(root, "accounts");
-                    return uid != null && accounts[uid] != null ? new FirebaseUser { UserId = uid, Email = (string)accounts[uid]["email"] } : null;
-                }, false);
+                    current = Store.Use(root =>
+                    {
+                        string uid = (string)root["session"];
+                        JsonObject accounts = Store.Section(root, "accounts");
+                        return uid != null && accounts[uid] != null ? new FirebaseUser { UserId = uid, Email = (string)accounts[uid]["email"] } : null;
+                    }, false);
+                    known = true;
+                }
+                return current;
             }
+        }
+
+        Task<FirebaseUser> SignedIn(Task<FirebaseUser> task)
+        {
+            if (task.Status == TaskStatus.RanToCompletion) { current = task.Result; known = true; }
+            return task;
         }
 
         static string Hash(string password) { return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(password))); }
@@ -118,7 +145,7 @@ namespace Firebase.Auth
             Task<FirebaseUser> error = Check(email, password);
             if (error != null) return error;
             if (password.Length < 6) return Fail(AuthError.WeakPassword, "The given password is invalid.");
-            return Store.Use(root =>
+            return SignedIn(Store.Use(root =>
             {
                 JsonObject accounts = Store.Section(root, "accounts");
                 if (FindUid(accounts, email) != null) return Fail(AuthError.EmailAlreadyInUse, "The email address is already in use by another account.");
@@ -126,14 +153,14 @@ namespace Firebase.Auth
                 accounts[uid] = new JsonObject { ["email"] = email, ["password"] = Hash(password) };
                 root["session"] = uid;
                 return Task.FromResult(new FirebaseUser { UserId = uid, Email = email });
-            }, true);
+            }, true));
         }
 
         public Task<FirebaseUser> SignInWithEmailAndPasswordAsync(string email, string password)
         {
             Task<FirebaseUser> error = Check(email, password);
             if (error != null) return error;
-            return Store.Use(root =>
+            return SignedIn(Store.Use(root =>
             {
                 JsonObject accounts = Store.Section(root, "accounts");
                 string uid = FindUid(accounts, email);
@@ -141,10 +168,15 @@ namespace Firebase.Auth
                 if ((string)accounts[uid]["password"] != Hash(password)) return Fail(AuthError.WrongPassword, "The password is invalid.");
                 root["session"] = uid;
                 return Task.FromResult(new FirebaseUser { UserId = uid, Email = (string)accounts[uid]["email"] });
-            }, true);
+            }, true));
         }
 
-        public void SignOut() { Store.Use(root => root.Remove("session"), true); }
+        public void SignOut()
+        {
+            current = null;
+            known = true;
+            Store.Use(root => root.Remove("session"), true);
+        }
     }
 }
 
@@ -219,7 +251,7 @@ namespace Firebase.Database
 
         public Task<DataSnapshot> GetValueAsync()
         {
-            return Task.FromResult(Store.Use(root =>
+            return Store.Call(root =>
             {
                 JsonNode node = Normalize(Find(root, path));
                 string key = path.Length > 0 ? path[path.Length - 1] : null;
@@ -235,7 +267,7 @@ namespace Firebase.Database
                 var result = new JsonObject();
                 foreach (var c in children) result[c.Key] = Normalize(c.Value);
                 return new DataSnapshot(key, children.Count > 0 ? result : null, children.Select(c => c.Key).ToList());
-            }, false));
+            }, false);
         }
     }
 
@@ -252,7 +284,7 @@ namespace Firebase.Database
 
         Task Set(JsonNode value)
         {
-            Store.Use(root =>
+            return Store.Call(root =>
             {
                 JsonNode node = Store.Section(root, "database");
                 for (int i = 0; i < path.Length - 1; i++)
@@ -266,7 +298,6 @@ namespace Firebase.Database
                 else if (node is JsonObject parent) { if (value == null) parent.Remove(path[path.Length - 1]); else parent[path[path.Length - 1]] = value; }
                 return 0;
             }, true);
-            return Task.CompletedTask;
         }
 
         public Task SetRawJsonValueAsync(string json) { return Set(json == null ? null : JsonNode.Parse(json)); }
