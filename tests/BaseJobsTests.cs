@@ -398,6 +398,11 @@ public class BaseOnlineTests
         Assert.Equal("omyscore 40", Home.ratingMy.text);
         shell.Run("click OnlineHome.RatingsClose");
         Assert.False(Home.ratingPanel.activeSelf);
+        shell.Run("click OnlineHome.ResetProgress");
+        shell.Run("click OnlineHome.ResetProgressYesOnline");
+        shell.Wait(1.5f);
+        Assert.Equal("MainMenu", Runtime.SceneName);
+        Assert.Contains("\"day\":1,\"isd\":true", File.ReadAllText(Store));
     }
 }
 

@@ -153,6 +153,15 @@ public class HomeRowsTests
         Assert.Equal(150, home.GetZFHDJSON().blts);
         Assert.Equal(20, home.GetZFHDJSON().food);
         shell.Wait(0.1f);
+        // Held, the plus button counts on by itself.
+        shell.Run("click OnlineHome.ChangeOpen");
+        shell.Wait(0.1f);
+        OnlineTradeItem ours = home.ourContent.GetComponentsInChildren<OnlineTradeItem>().First(r => r.itemType == "Bullets");
+        int plus = Runtime.SceneObjects().SelectMany(g => g.GetComponents<OnlinePlusMinus>()).ToList().FindIndex(p => p.item == ours && p.name == "PlusButton");
+        shell.Run("touch OnlinePlusMinus#" + plus + " down");
+        shell.Wait(1f);
+        shell.Run("touch OnlinePlusMinus#" + plus + " up");
+        Assert.True(ours.currentCount > 10);
         string gun = Row(home, "AK-47", true);
         Assert.Contains("80%", home.traderContent.GetComponentsInChildren<OnlineTradeItem>().First(r => r.itemType == "AK-47").itemName.text);
         shell.Run("click " + gun + ".GunInfo");
