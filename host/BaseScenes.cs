@@ -251,5 +251,9 @@ public static partial class Scenes
         raid.mapPanel.SetActive(true);
         raid.topPanel.SetActive(true);
         WireButtons(raid, "tradeButton", "MakeChange", "attackButton", "AttackOpen", "gunnerButton", "GunnerRepair");
+        raid.gunnerDrop.onValueChanged.AddListener(v => raid.GunnerChooseGun());
+        raid.gunnerSlider.onValueChanged.AddListener(v => raid.GunnerCalculate());
+        raid.musicSlider.onValueChanged.AddListener(v => raid.VolumeMusic());
+        raid.sfxSlider.onValueChanged.AddListener(v => raid.VolumeSFX());
     }
 }
