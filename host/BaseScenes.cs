@@ -256,4 +256,31 @@ public static partial class Scenes
         raid.musicSlider.onValueChanged.AddListener(v => raid.VolumeMusic());
         raid.sfxSlider.onValueChanged.AddListener(v => raid.VolumeSFX());
     }
+
+    /// <summary>The online battle: the brigade's and the enemy's cover, the fighters' prefab, the orders.</summary>
+    static void Battle()
+    {
+        MainCamera();
+        Obj("Save", typeof(OnlineJSON));
+        OnlineBattle battle = Obj("OnlineBattle", typeof(OnlineBattle), typeof(AudioSource)).GetComponent<OnlineBattle>();
+        GameObject surv = Body(Prefab("Fighter", "Surv", typeof(OnlineBattleSurv)), "Surv", 16, 0.2f, new Vector2(4f, 8f));
+        surv.SetActive(false);
+        battle.survPrefab = surv;
+        battle.selectorPrefab = Prefab("selectorPrefab", "Untagged", typeof(Button), typeof(Text));
+        battle.ourfences = Enumerable.Range(0, 5).Select(i => Cover(battle, "ourfence" + i, -6f + i * 0.9f)).ToList();
+        battle.enemyfences = Enumerable.Range(0, 5).Select(i => Cover(battle, "enemyfence" + i, 6f - i * 0.9f)).ToList();
+        Dress(battle);
+        WireButtons(battle, "fightButton", "StartFight", "runawayButton", "Runaway");
+    }
+
+    static OnlineBattleFence Cover(OnlineBattle battle, string name, float x)
+    {
+        GameObject g = Obj(name, typeof(OnlineBattleFence), typeof(BoxCollider2D));
+        g.tag = "Fence";
+        g.transform.position = new Vector3(x, -4.2f, 0);
+        OnlineBattleFence fence = g.GetComponent<OnlineBattleFence>();
+        fence.selector = Child(fence, "selector", typeof(Transform));
+        fence.selector.transform.localPosition = new Vector3(0, 0.3f, 0);
+        return fence;
+    }
 }

@@ -29,6 +29,7 @@ public static partial class Scenes
         Scene("OnlineHome", () => Home(false));
         Scene("OfflineRaid", () => Raid(true));
         Scene("OnlineRaid", () => Raid(false));
+        Scene("OnlineBattle", Battle);
         Scene("Scene1", Home1);
         Scene("Raid", Raid1);
         Scene("Battle", Battle1);
