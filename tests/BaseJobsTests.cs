@@ -414,7 +414,7 @@ public class BaseEveningTests
     [Fact]
     public void TheWaveEndsInANightWithANewTraderAndEventsThenNextDayStartsTheNext()
     {
-        UnityEngine.Random.InitState(4);
+        Play.Seed = 4;
         Shell shell = BaseTests.StartWith("OfflineHome", z => { z.blts = 500; z.trdr.blts = 0; z.trdr.food = 0; });
         shell.Run("click OnlineHome.ChangeSpeed");
         Assert.Equal(2f, Time.timeScale);

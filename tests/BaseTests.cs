@@ -45,7 +45,7 @@ public class BaseTests
     [Fact]
     public void DayWaveOfZombiesIsFoughtAndCounted()
     {
-        Random.InitState(11);
+        Play.Seed = 11;
         Shell shell = StartWith("OfflineHome", z => z.blts = 500);
         shell.Wait(4f);
         Assert.Equal(3, Play.Tagged("Enemy").Length);
@@ -80,7 +80,7 @@ public class FenceTests
     [Fact]
     public void WireHurtsTheZombiesThatBreakIt()
     {
-        UnityEngine.Random.InitState(5);
+        Play.Seed = 5;
         Shell shell = Start(z => { z.blts = 0; z.fncs.Add(Fence(OnlineJSON.FenceType.Provoloka, 0f)); });
         shell.Wait(8f);
         OnlineFence fence = UnityEngine.Object.FindObjectOfType<OnlineFence>();

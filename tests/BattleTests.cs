@@ -44,7 +44,7 @@ public class BattleTests
     [Fact]
     public void TheBrigadeTakesCoverFacingTheEnemyAndShowsItsSupplies()
     {
-        UnityEngine.Random.InitState(3);
+        Play.Seed = 3;
         Shell shell = Sent(GunsData.GunType.AK47, 3, 300, 5);
         Assert.Equal("OnlineBattle", Runtime.SceneName);
         var fighters = Object.FindObjectsOfType<OnlineBattleSurv>();
@@ -60,7 +60,7 @@ public class BattleTests
     [Fact]
     public void TheFightSpendsSuppliesEndsAndGoesHomeWithWhatIsLeft()
     {
-        UnityEngine.Random.InitState(5);
+        Play.Seed = 5;
         Shell shell = Sent(GunsData.GunType.M16, 4, 400, 6);
         shell.Wait(5f);
         shell.Run("click OnlineBattle.StartFight");
@@ -86,7 +86,7 @@ public class BattleTests
     [Fact]
     public void TheDeadLeaveTheirSelectorAndRunningAwayLoses()
     {
-        UnityEngine.Random.InitState(9);
+        Play.Seed = 9;
         Shell shell = Sent(GunsData.GunType.Makarov, 2, 1, 1);
         shell.Wait(5f);
         shell.Run("click OnlineBattle.StartFight");
@@ -101,7 +101,7 @@ public class BattleTests
     [Fact]
     public void OnlineTheBattleSavesToTheStoreAndTheBaseComesBackFromTheLoader()
     {
-        UnityEngine.Random.InitState(4);
+        Play.Seed = 4;
         Shell shell = Play.Start("MainMenu");
         shell.Wait(0.2f);
         MainMenuTests.SignIn(shell, "ray@mail.example", "secret1");

@@ -48,7 +48,7 @@ public class CampaignTests
     [Fact]
     public void TheWaveIsShotCountedAndSavedThenNextDayBringsABiggerOne()
     {
-        UnityEngine.Random.InitState(1);
+        Play.Seed = 1;
         Shell shell = Start("Scene1", z => { z.blocksType = BlocksHD.BlocksType.Iron; z.blocksHealth = 1800; }, GunsData.GunType.AK47, GunsData.GunType.M16);
         shell.Wait(60f);
         Assert.False(Save.isDay);
@@ -294,7 +294,7 @@ public class CampaignRaidTests
     [Fact]
     public void AHouseIsFoughtThroughAndItsLootAndTheTimeCounted()
     {
-        UnityEngine.Random.InitState(3);
+        Play.Seed = 3;
         Shell shell = Start("Raid", 2);
         Assert.Equal(6, Object.FindObjectsOfType<RaidHouse>().Length);
         Assert.Equal("2", Raid.timetext.text);
@@ -325,7 +325,7 @@ public class CampaignRaidTests
     [Fact]
     public void TheBattleIsFoughtToAResult()
     {
-        UnityEngine.Random.InitState(7);
+        Play.Seed = 7;
         Shell shell = Start("Battle", 0);
         Assert.Equal(2, Object.FindObjectsOfType<SurvControllerBattleHD>().Length);
         Assert.True(Object.FindObjectsOfType<EnemyControllerBattleHD>().Length > 0);
@@ -353,7 +353,7 @@ public class CampaignRaidTests
     {
         for (int seed = 0; ; seed++)
         {
-            UnityEngine.Random.InitState(seed);
+            Play.Seed = seed;
             Shell shell = Start("Battle", 0);
             if (!Battle.enemiesPanel.activeSelf) continue;
             int asked = int.Parse(Battle.requestbullets.text);
@@ -370,7 +370,7 @@ public class CampaignRaidTests
     {
         for (int seed = 0; ; seed++)
         {
-            UnityEngine.Random.InitState(seed);
+            Play.Seed = seed;
             Shell shell = Start("Battle", 0);
             if (!Battle.friendsPanel.activeSelf) continue;
             shell.Run("click BattleHD.LoadChange");
@@ -411,7 +411,7 @@ public class CampaignDefenceTests
     [Fact]
     public void ZombiesBreakThePinsAndBlocksAndHurtTheSurvivors()
     {
-        UnityEngine.Random.InitState(2);
+        Play.Seed = 2;
         Shell shell = CampaignTests.Start("Scene1", z => { z.bullets = 0; z.pinsHealth = 100; z.blocksHealth = 150; z.medkits = 0; }, GunsData.GunType.Glock);
         HomeHD home = Object.FindObjectOfType<HomeHD>();
         SurvControllerHD surv = home.survs[0];

@@ -8,8 +8,13 @@ using UnityEngine;
 /// <summary>Starts the game through the host on a fresh data folder.</summary>
 public static class Play
 {
+    /// <summary>The seed of the game's Random for the next start; every start is seeded, so runs repeat.</summary>
+    public static int Seed = 1;
+
     public static string NewDataFolder()
     {
+        UnityEngine.Random.InitState(Seed);
+        Seed = 1;
         string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("GAME_DATA", dir);

@@ -76,7 +76,7 @@ public class RaidJobsTests
     [Fact]
     public void WinningADestroyedHouseGivesItsLootAndCountsTheKills()
     {
-        UnityEngine.Random.InitState(8);
+        Play.Seed = 8;
         Shell shell = Start(z => Brigade(z, 3, GunsData.GunType.AK47));
         shell.Run("click " + House(h => !h.isOnline && !h.isCatch && !h.isMilitary) + ".InDaHouse");
         int zombies = Play.Tagged("Enemy").Length;
@@ -94,7 +94,7 @@ public class RaidJobsTests
     [Fact]
     public void WinningAnOpponentsHouseGivesAGunOfTheirs()
     {
-        UnityEngine.Random.InitState(5);
+        Play.Seed = 5;
         Shell shell = Start(z => Brigade(z, 5, GunsData.GunType.M21));
         int guns = Save.guns.Count;
         shell.Run("click " + House(h => h.isOnline) + ".InDaHouse");
@@ -114,7 +114,7 @@ public class RaidJobsTests
     [Fact]
     public void AttackingZombiesMeetTheHousesFences()
     {
-        UnityEngine.Random.InitState(12);
+        Play.Seed = 12;
         Shell shell = Start(z => { for (int i = 0; i < 6; i++) z.zmbs.Add(new OnlineJSON.OnlineZZ { id = "z" + i, skin = i, hp = "300.0", exp = "0.0", lvl = 5 }); });
         shell.Run("click " + House(h => h.isOnline) + ".InDaHouse");
         shell.Wait(0.5f);
@@ -280,7 +280,7 @@ public class OnlineRaidTests
     [Fact]
     public void TheOnlineMapDrawsPlayersFromTheStoreAndTheWinRaisesTheRating()
     {
-        UnityEngine.Random.InitState(6);
+        Play.Seed = 6;
         Shell shell = Play.Start("MainMenu");
         shell.Wait(0.2f);
         Opponents(shell, 4);

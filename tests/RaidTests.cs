@@ -42,7 +42,7 @@ public class RaidTests
     [Fact]
     public void AttackersShootTheDefendersOfAnOpponentsHouse()
     {
-        UnityEngine.Random.InitState(2);
+        Play.Seed = 2;
         Shell shell = Raid(z => { z.blts = 400; z.meds = 0; });
         Attack(shell);
         var all = Object.FindObjectsOfType<OnlineSurvRaid>();
@@ -59,7 +59,7 @@ public class RaidTests
     [Fact]
     public void AnAttackerWhoDiesIsLostAndWithNobodyLeftTheGameIsOver()
     {
-        UnityEngine.Random.InitState(2);
+        Play.Seed = 2;
         Shell shell = Raid(z => { z.blts = 0; z.meds = 0; });
         string id = Controller.GetZFHDJSON().ppl[0].id;
         Attack(shell);
@@ -74,7 +74,7 @@ public class RaidTests
     [Fact]
     public void TheScopeCatchesTheZombieItIsAimedAt()
     {
-        UnityEngine.Random.InitState(4);
+        Play.Seed = 4;
         Shell shell = Raid(z => z.zgn = 1);
         shell.Wait(0.5f);
         Assert.False(Controller.scope.enabled);

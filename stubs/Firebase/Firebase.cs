@@ -149,7 +149,8 @@ namespace Firebase.Auth
             {
                 JsonObject accounts = Store.Section(root, "accounts");
                 if (FindUid(accounts, email) != null) return Fail(AuthError.EmailAlreadyInUse, "The email address is already in use by another account.");
-                string uid = Guid.NewGuid().ToString("N").Substring(0, 28);
+                // Derived from the e-mail, so the store's order is the same on every run.
+                string uid = Hash(email.ToLowerInvariant()).Substring(0, 28).ToLowerInvariant();
                 accounts[uid] = new JsonObject { ["email"] = email, ["password"] = Hash(password) };
                 root["session"] = uid;
                 return Task.FromResult(new FirebaseUser { UserId = uid, Email = email });
