@@ -283,4 +283,33 @@ public static partial class Scenes
         fence.selector.transform.localPosition = new Vector3(0, 0.3f, 0);
         return fence;
     }
+
+    /// <summary>The bots generator: a base to fill with people, resources, buildings and fences, then save as a player.</summary>
+    static void Bots()
+    {
+        MainCamera();
+        BotsGenerator gen = Obj("BotsGenerator", typeof(BotsGenerator)).GetComponent<BotsGenerator>();
+        gen.survPrefab = Prefab("BotSurvivor", "Surv", typeof(BotsSurv), typeof(BoxCollider2D));
+        gen.survPrefab.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
+        gen.survPrefab.GetComponent<BoxCollider2D>().size = new Vector2(4f, 8f);
+        foreach (OnlineJSON.FenceType t in Enum.GetValues(typeof(OnlineJSON.FenceType)))
+        {
+            if (t == OnlineJSON.FenceType.Turret) continue;
+            GameObject f = Prefab(t + "Prefab", "Fence", typeof(BotsFence), typeof(BoxCollider2D));
+            f.GetComponent<BotsFence>().fenceType = t;
+            typeof(BotsGenerator).GetField(t.ToString().ToLowerInvariant() + "Prefab").SetValue(gen, f);
+        }
+        gen.rooms = Enumerable.Range(0, 8).Select(i => Child(gen, "room" + i, null)).ToArray();
+        gen.rooms[0].SetActive(true);
+        BoxCollider2D room = Obj("roomCollider", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+        room.isTrigger = true;
+        room.transform.position = new Vector3(13f, -5f, 0);
+        gen.roomCollider = room;
+        Dress(gen);
+        gen.topPanel.SetActive(true);
+        ToggleGroup languages = gen.playerPanel.AddComponent<ToggleGroup>();
+        gen.ruToggle.group = languages;
+        gen.enToggle.group = languages;
+        gen.ruToggle.isOn = true;
+    }
 }

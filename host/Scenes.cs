@@ -30,6 +30,7 @@ public static partial class Scenes
         Scene("OfflineRaid", () => Raid(true));
         Scene("OnlineRaid", () => Raid(false));
         Scene("OnlineBattle", Battle);
+        Scene("BotsGenerator", Bots);
         Scene("Scene1", Home1);
         Scene("Raid", Raid1);
         Scene("Battle", Battle1);

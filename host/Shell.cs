@@ -200,7 +200,8 @@ public class Shell
             {
                 string value = c switch
                 {
-                    Text t => t.text,
+                    // A dropdown's caption is shown as the dropdown's value.
+                    Text t when t.transform.parent == null || t.transform.parent.GetComponent<Dropdown>() == null => t.text,
                     InputField i => i.text,
                     Slider s => s.value.ToString(CultureInfo.InvariantCulture),
                     Toggle t => t.isOn ? "on" : "off",

@@ -508,10 +508,10 @@ public class BotsGenerator : MonoBehaviour
 
     public void PeopleClose()
     {
-        // Draws experience between the thresholds of the chosen level and the next one, so the
-        // stored exp always agrees with lvl. Throws FormatException if the level field is not an
-        // integer.
-        peopleExp = UnityEngine.Random.Range(OnlineHelpers.GetExp(int.Parse(peopleLvl.text)), OnlineHelpers.GetExp(int.Parse(peopleLvl.text) + 1));
+        // Draws experience between the thresholds of the chosen level (GetExp(lvl - 1) to
+        // GetExp(lvl)), so the stored exp always agrees with lvl. Throws FormatException if the
+        // level field is not an integer.
+        peopleExp = UnityEngine.Random.Range(OnlineHelpers.GetExp(int.Parse(peopleLvl.text) - 1), OnlineHelpers.GetExp(int.Parse(peopleLvl.text)));
         // Spends lvl - 1 skill points across ST, HP and LV in that order. Example: lvl 5 gives 4
         // points; ST might take 1, HP 2 of the remaining 3, and LV the last 1, so ST + HP + LV
         // always equals lvl - 1.
