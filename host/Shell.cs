@@ -32,7 +32,8 @@ public class Shell
     {
         string[] words = line.Trim().Split(' ', 2);
         string rest = words.Length > 1 ? words[1].Trim() : "";
-        if (words[0] == "wait") return Wait(float.Parse(rest, CultureInfo.InvariantCulture));
+        if (words[0] == "wait")
+            return float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds) ? Wait(seconds) : "error: wait takes seconds";
         string output = "";
         Runtime.Run(() =>
         {

@@ -321,7 +321,7 @@ public class BaseOnlineTests
     {
         Shell shell = Play.Start("MainMenu");
         shell.Wait(0.2f);
-        MainMenuTests.SignIn(shell, nick.ToLowerInvariant() + "@mail.example", "secret1");
+        Play.SignIn(shell, nick.ToLowerInvariant() + "@mail.example", "secret1");
         shell.Run("set MainMenu.nickField " + nick);
         shell.Run("click MainMenu.NickOK");
         shell.Wait(1f);

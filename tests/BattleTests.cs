@@ -104,7 +104,7 @@ public class BattleTests
         Play.Seed = 4;
         Shell shell = Play.Start("MainMenu");
         shell.Wait(0.2f);
-        MainMenuTests.SignIn(shell, "ray@mail.example", "secret1");
+        Play.SignIn(shell, "ray@mail.example", "secret1");
         shell.Run("set MainMenu.nickField Ray");
         shell.Run("click MainMenu.NickOK");
         shell.Wait(1f);

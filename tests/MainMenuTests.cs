@@ -46,13 +46,6 @@ public class MainMenuTests
         Assert.Single(GameObject.FindGameObjectsWithTag("Loader"));
     }
 
-    public static void SignIn(Shell shell, string email, string password)
-    {
-        shell.Run("set MainMenu.emailField " + email);
-        shell.Run("set MainMenu.passField " + password);
-        shell.Run("click MainMenu.PlayOnline");
-        shell.Wait(0.3f);
-    }
 
     [Fact]
     public void OnlineSignUpMakesAPlayerAndAFirstBaseThenSignInFindsThem()
@@ -60,12 +53,12 @@ public class MainMenuTests
         Shell shell = Play.Start("MainMenu");
         string store = Path.Combine(Application.dataPath, "firebase.json");
         shell.Wait(0.2f);
-        SignIn(shell, "", "secret1");
+        Play.SignIn(shell, "", "secret1");
         Assert.NotEqual("", Menu.errorText.text);
-        SignIn(shell, "eva@mail.example", "123");
+        Play.SignIn(shell, "eva@mail.example", "123");
         Assert.Equal(Locale.GetDescription("oerrorpass"), Menu.errorText.text);
         Assert.False(File.Exists(store) && File.ReadAllText(store).Contains("eva@"));
-        SignIn(shell, "eva@mail.example", "secret1");
+        Play.SignIn(shell, "eva@mail.example", "secret1");
         Assert.True(Menu.nickPanel.activeSelf);
         shell.Run("set MainMenu.nickField Eva");
         shell.Run("set MainMenu.countryDrop Germany");
@@ -82,10 +75,10 @@ public class MainMenuTests
 
         shell = Shell.Start("MainMenu");
         shell.Wait(0.2f);
-        SignIn(shell, "eva@mail.example", "wrong12");
+        Play.SignIn(shell, "eva@mail.example", "wrong12");
         Assert.Equal(Locale.GetDescription("oerrorlogin"), Menu.errorText.text);
         shell.Run("click MainMenu.LogOut");
-        SignIn(shell, "eva@mail.example", "secret1");
+        Play.SignIn(shell, "eva@mail.example", "secret1");
         shell.Wait(1f);
         Assert.Equal("OnlineHome", Runtime.SceneName);
         Assert.Equal(first.ppl[0].id, Object.FindObjectOfType<OnlineHome>().GetZFHDJSON().ppl[0].id);

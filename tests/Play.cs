@@ -38,4 +38,13 @@ public static class Play
     }
 
     public static GameObject[] Tagged(string tag) { return GameObject.FindGameObjectsWithTag(tag); }
+
+    /// <summary>The menu's online sign-up or sign-in with the given e-mail and password.</summary>
+    public static void SignIn(Shell shell, string email, string password)
+    {
+        shell.Run("set MainMenu.emailField " + email);
+        shell.Run("set MainMenu.passField " + password);
+        shell.Run("click MainMenu.PlayOnline");
+        shell.Wait(0.3f);
+    }
 }

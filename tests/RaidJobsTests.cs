@@ -284,7 +284,7 @@ public class OnlineRaidTests
         Shell shell = Play.Start("MainMenu");
         shell.Wait(0.2f);
         Opponents(shell, 4);
-        MainMenuTests.SignIn(shell, "eva@mail.example", "secret1");
+        Play.SignIn(shell, "eva@mail.example", "secret1");
         shell.Run("set MainMenu.nickField Eva");
         shell.Run("click MainMenu.NickOK");
         shell.Wait(1f);
