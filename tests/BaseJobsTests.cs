@@ -6,18 +6,23 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The base's jobs, offline (json.Save) unless the test says online.</summary>
-public class BaseJobsTests
+/// <summary>What the base's tests share: the scene's controller and save, and a start at night.</summary>
+public abstract class BaseFixture
 {
-    static OnlineHome Home { get { return Object.FindObjectOfType<OnlineHome>(); } }
-    static OnlineJSON.ZFHDJSON Save { get { return Home.GetZFHDJSON(); } }
+    protected static OnlineHome Home { get { return Object.FindObjectOfType<OnlineHome>(); } }
+    protected static OnlineJSON.ZFHDJSON Save { get { return Home.GetZFHDJSON(); } }
 
-    static Shell Night(Action<OnlineJSON.ZFHDJSON> change)
+    protected static Shell Night(Action<OnlineJSON.ZFHDJSON> change)
     {
         Shell shell = BaseTests.StartWith("OfflineHome", z => { z.isd = false; change(z); });
         shell.Wait(2f);
         return shell;
     }
+}
+
+/// <summary>The base's jobs, offline (json.Save) unless the test says online.</summary>
+public class BaseJobsTests : BaseFixture
+{
 
     /// <summary>The save as a new start of the scene reads it.</summary>
     static OnlineJSON.ZFHDJSON Reloaded()
@@ -74,17 +79,8 @@ public class BaseJobsTests
     }
 }
 
-public class BasePeopleTests
+public class BasePeopleTests : BaseFixture
 {
-    static OnlineHome Home { get { return Object.FindObjectOfType<OnlineHome>(); } }
-    static OnlineJSON.ZFHDJSON Save { get { return Home.GetZFHDJSON(); } }
-
-    static Shell Night(Action<OnlineJSON.ZFHDJSON> change)
-    {
-        Shell shell = BaseTests.StartWith("OfflineHome", z => { z.isd = false; change(z); });
-        shell.Wait(2f);
-        return shell;
-    }
 
     static void AddPerson(OnlineJSON.ZFHDJSON z, string id, GunsData.GunType gun)
     {
@@ -165,17 +161,8 @@ public class BasePeopleTests
     }
 }
 
-public class BaseNightTests
+public class BaseNightTests : BaseFixture
 {
-    static OnlineHome Home { get { return Object.FindObjectOfType<OnlineHome>(); } }
-    static OnlineJSON.ZFHDJSON Save { get { return Home.GetZFHDJSON(); } }
-
-    static Shell Night(Action<OnlineJSON.ZFHDJSON> change)
-    {
-        Shell shell = BaseTests.StartWith("OfflineHome", z => { z.isd = false; change(z); });
-        shell.Wait(2f);
-        return shell;
-    }
 
     [Fact]
     public void TheLotterySpendsATicketAndGivesWhatTheWheelStopsOn()
@@ -311,9 +298,8 @@ public class BaseNightTests
     }
 }
 
-public class BaseOnlineTests
+public class BaseOnlineTests : BaseFixture
 {
-    static OnlineHome Home { get { return Object.FindObjectOfType<OnlineHome>(); } }
     static string Store { get { return Path.Combine(Application.dataPath, "firebase.json"); } }
 
     /// <summary>A new player signed up through the menu, at the base with the first base from the store.</summary>
@@ -406,10 +392,8 @@ public class BaseOnlineTests
     }
 }
 
-public class BaseEveningTests
+public class BaseEveningTests : BaseFixture
 {
-    static OnlineHome Home { get { return Object.FindObjectOfType<OnlineHome>(); } }
-    static OnlineJSON.ZFHDJSON Save { get { return Home.GetZFHDJSON(); } }
 
     [Fact]
     public void TheWaveEndsInANightWithANewTraderAndEventsThenNextDayStartsTheNext()
