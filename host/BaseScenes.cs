@@ -134,6 +134,16 @@ public static partial class Scenes
         return g;
     }
 
+    /// <summary>The camera's pan over the base or the raid's map.</summary>
+    static OnlineSwipe Swipe(Camera cam)
+    {
+        OnlineSwipe swipe = Obj("Swipe", typeof(OnlineSwipe)).GetComponent<OnlineSwipe>();
+        swipe.cam = cam.transform;
+        swipe.minX = -15f;
+        swipe.maxX = 10f;
+        return swipe;
+    }
+
     // ---------- scenes ----------
 
     /// <summary>The base: survivors in rooms, the wave's zombies, fences, pens, generator, trade and lottery.</summary>
@@ -145,10 +155,7 @@ public static partial class Scenes
         GameObject main = Obj("OnlineHome", typeof(OnlineHome), typeof(AudioSource));
         OnlineHome home = main.GetComponent<OnlineHome>();
         home.offlineMode = offline;
-        home.swipe = Obj("Swipe", typeof(OnlineSwipe)).GetComponent<OnlineSwipe>();
-        home.swipe.cam = cam.transform;
-        home.swipe.minX = -15f;
-        home.swipe.maxX = 10f;
+        home.swipe = Swipe(cam);
         home.survPrefab = Body(Prefab("Survivor", "Surv", typeof(OnlineSurv)), "Surv", 10, 0.2f, new Vector2(4f, 8f));
         home.zombiePrefab = Body(Prefab("Zombie", "Enemy", typeof(OnlineZombie)), "Enemy", 12, 0.2f, new Vector2(4f, 8f));
         home.deadPrefab = Prefab("deadPrefab", "Untagged", typeof(DeadSurv));
@@ -219,10 +226,7 @@ public static partial class Scenes
         GameObject main = Obj("OnlineRaid", typeof(OnlineRaid), typeof(AudioSource));
         OnlineRaid raid = main.GetComponent<OnlineRaid>();
         raid.offlineMode = offline;
-        raid.swipe = Obj("Swipe", typeof(OnlineSwipe)).GetComponent<OnlineSwipe>();
-        raid.swipe.cam = cam.transform;
-        raid.swipe.minX = -15f;
-        raid.swipe.maxX = 10f;
+        raid.swipe = Swipe(cam);
         GameObject surv = Body(Prefab("Survivor", "Surv", typeof(OnlineSurvRaid)), "Surv", 16, 0.2f, new Vector2(4f, 8f));
         surv.SetActive(false);
         raid.survPrefab = surv;
