@@ -131,7 +131,8 @@ public class OnlineSurvRaid : MonoBehaviour
         bool isLeft = target.transform.position.x <= myTransform.position.x;
         myTransform.localScale = new Vector3(isLeft ? currentScale : -currentScale, currentScale, currentScale);
         Vector2 dir = target.transform.position - myTransform.position;
-        aim.localRotation = Quaternion.Euler(0f, 0f, (isLeft ? 180f : 360f) + (isLeft ? 1f : -1f) * Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg);
+        // The aim turns up or down towards the target on the side the survivor faces.
+        aim.localRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(dir.y, Mathf.Abs(dir.x)) * Mathf.Rad2Deg * (isLeft ? -1f : 1f));
         if (zfhdjson.blts <= 0 || gunbroken)
         {
             Punch(target);
@@ -166,12 +167,11 @@ public class OnlineSurvRaid : MonoBehaviour
     }
 
     /// <summary>
-    /// The nearest living enemy within the gun's range, or touching when punching is all there is.
+    /// The nearest living enemy within the gun's range.
     /// </summary>
     private Collider2D FindTarget()
     {
-        float reach = zfhdjson.blts > 0 && !gunbroken ? distance : 0.5f;
-        Collider2D[] colls = Physics2D.OverlapCircleAll(myTransform.position, Mathf.Max(reach, distance), mask);
+        Collider2D[] colls = Physics2D.OverlapCircleAll(myTransform.position, distance, mask);
         Collider2D best = null;
         float bestDist = float.MaxValue;
         for (int i = 0; i < colls.Length; i++)
