@@ -13,14 +13,7 @@ public class RaidJobsTests
 
     static Shell Start(Action<OnlineJSON.ZFHDJSON> change)
     {
-        OnlineJSON json = Play.Component<OnlineJSON>();
-        json.Load();
-        OnlineJSON.ZFHDJSON z = json.GetZFHDJSON();
-        z.isd = false;
-        z.rdtm = 8;
-        change(z);
-        json.Save();
-        Shell shell = Shell.Start("OfflineRaid");
+        Shell shell = BaseTests.StartWith("OfflineRaid", z => { z.isd = false; z.rdtm = 8; change(z); });
         shell.Wait(0.5f);
         return shell;
     }

@@ -10,14 +10,7 @@ public class RaidTests
 
     static Shell Raid(Action<OnlineJSON.ZFHDJSON> change)
     {
-        OnlineJSON json = Play.Component<OnlineJSON>();
-        json.Load();
-        OnlineJSON.ZFHDJSON z = json.GetZFHDJSON();
-        z.isd = false;
-        z.rdtm = 8;
-        change(z);
-        json.Save();
-        return Shell.Start("OfflineRaid");
+        return BaseTests.StartWith("OfflineRaid", z => { z.isd = false; z.rdtm = 8; change(z); });
     }
 
     static string House(Func<OnlineRaidHouse, bool> which)
