@@ -12,11 +12,8 @@ using UnityEngine.UI;
 /// </summary>
 public static partial class Scenes
 {
-    static readonly List<(Button button, Component target, string method, string arg)> wiring = new List<(Button, Component, string, string)>();
-
     public static void Register()
     {
-        wiring.Clear();
         Runtime.RegisterTags("Loader", "Surv", "Enemy", "Fence", "Block", "Pins", "Mebel", "Blood");
         Runtime.RegisterAsset(Load<GunsData>("GunsData.json", FillGuns));
         Runtime.RegisterAsset(Load<CountriesData>("CountriesData.json", c => c.countrydata.ForEach(d => d.flag = Blank(d.code))));
@@ -98,21 +95,24 @@ public static partial class Scenes
         return g;
     }
 
-    /// <summary>A button in the scene whose onClick calls target's public method, with its argument if it takes one.</summary>
+    /// <summary>A button whose onClick calls target's public method, with its argument if it takes one, as set in the scene (a prefab's copy calls its own copy of the target).</summary>
     public static Button Wire(Button button, Component target, string method, string arg = null)
     {
-        wiring.Add((button, target, method, arg));
-        button.onClick.AddListener(() =>
-        {
-            var m = target.GetType().GetMethods().First(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
-            m.Invoke(target, arg == null ? null : new object[] { Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) });
-        });
+        button.onClick.AddPersistentListener(target, method, arg);
         return button;
     }
 
+    /// <summary>A button that the code shows and hides as an object, wired to the method its click calls.</summary>
+    static void Wire(GameObject button, Component target, string method)
+    {
+        Wire(button.GetComponent<Button>() ?? button.AddComponent<Button>(), target, method);
+    }
+
+    /// <summary>The scene's buttons whose click calls target's method (with that argument, where the button gives one).</summary>
     public static List<Button> WiredTo(Component target, string method, string arg)
     {
-        return wiring.Where(w => w.button && w.target == target && w.method == method && (w.arg == null || w.arg == arg)).Select(w => w.button).ToList();
+        return Runtime.SceneObjects().SelectMany(g => g.GetComponents<Button>()).Where(b => Enumerable.Range(0, b.onClick.GetPersistentEventCount())
+            .Select(b.onClick.GetPersistentCall).Any(p => p.target == target && p.method == method && (p.argument == null || p.argument == arg))).ToList();
     }
 
     public static void Message(Component c, string method) { Runtime.Call(c, method); }

@@ -18,14 +18,36 @@ using UnityEngine.UI;
 /// </summary>
 public class Shell
 {
-    /// <summary>Resets the player, then loads the scene; any scene but MainMenu first gets MainMenu's Loader object.</summary>
+    /// <summary>
+    /// Resets the player, then loads the scene and runs its first frame (Awake and Start have run
+    /// before the player can touch it); any scene but MainMenu first gets MainMenu's Loader object.
+    /// </summary>
     public static Shell Start(string scene)
     {
         Runtime.Reset();
         Scenes.Register();
-        if (scene != "MainMenu" && GameObject.FindGameObjectWithTag("Loader") == null) Runtime.Build(Scenes.LoaderObject);
+        if (scene != "MainMenu" && GameObject.FindGameObjectWithTag("Loader") == null)
+        {
+            Runtime.Build(Scenes.LoaderObject);
+            // As MainMenu's Start does, the database is set going before a scene uses it.
+            Runtime.Run(() => GameObject.FindGameObjectWithTag("Loader").GetComponent<FirebaseZFHD>().Initialize());
+            if (scene == "OnlineRaid" || scene == "OnlineBattle") HandBase();
+        }
         Runtime.Run(() => Runtime.LoadScene(scene));
+        Runtime.Step();
         return new Shell();
+    }
+
+    /// <summary>What OnlineHome hands on to its raid and battle: the signed-in player's base, read from the database.</summary>
+    static void HandBase()
+    {
+        GameObject loader = GameObject.FindGameObjectWithTag("Loader");
+        FirebaseZFHD firebase = loader.GetComponent<FirebaseZFHD>();
+        if (Firebase.Auth.FirebaseAuth.DefaultInstance.CurrentUser == null) return;
+        Runtime.Run(firebase.GetZFHDData);
+        while (firebase.isWorking) Runtime.Step();
+        if (!firebase.haveErrors && firebase.snapshot.Exists)
+            loader.GetComponent<Loader>().SetZFHDJSON(JsonUtility.FromJson<OnlineJSON.ZFHDJSON>(firebase.snapshot.GetRawJsonValue()));
     }
 
     public string Run(string line)

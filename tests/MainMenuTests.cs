@@ -30,8 +30,8 @@ public class MainMenuTests
     [Fact]
     public void TheMenuOpensTheCampaignAndTheOfflineBaseThroughLoading()
     {
+        // The first command meets the menu after its first frame, as a player does.
         Shell shell = Play.Start("MainMenu");
-        shell.Wait(0.2f);
         shell.Run("click MainMenu.PlayCampaign");
         shell.Wait(0.1f);
         Assert.Equal(("Loading", Loader.LevelType.Home), (Runtime.SceneName, Loader.leveltype));

@@ -3,6 +3,7 @@
 // call their listeners, and pointer events handed to the handlers.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
@@ -66,13 +67,37 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
+    /// <summary>A listener set in the scene: the target's public method by name, with its argument; Instantiate points it at the copy's target.</summary>
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string method;
+        public string argument;
+
+        internal void Invoke()
+        {
+            var m = target.GetType().GetMethods().First(x => x.Name == method && x.GetParameters().Length == (argument == null ? 0 : 1));
+            m.Invoke(target, argument == null ? null : new object[] { Convert.ChangeType(argument, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) });
+        }
+    }
+
     public class UnityEvent
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
+        List<PersistentCall> persistentCalls = new List<PersistentCall>();
         public void AddListener(UnityAction call) { listeners.Add(call); }
         public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
-        public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+        /// <summary>As the editor's UnityEventTools.AddPersistentListener, with an argument given as text.</summary>
+        public void AddPersistentListener(Object target, string method, string argument = null) { persistentCalls.Add(new PersistentCall { target = target, method = method, argument = argument }); }
+        public int GetPersistentEventCount() { return persistentCalls.Count; }
+        public PersistentCall GetPersistentCall(int index) { return persistentCalls[index]; }
+        public void Invoke()
+        {
+            foreach (PersistentCall p in persistentCalls.ToArray()) p.Invoke();
+            foreach (UnityAction a in listeners.ToArray()) a();
+        }
     }
 
     public class UnityEvent<T0>
