@@ -68,11 +68,20 @@ public static partial class Scenes
         return g;
     }
 
-    /// <summary>Buttons of the scene wired to the controller's methods: ("tradeButton", "MakeChange").</summary>
+    /// <summary>Widgets whose names don't tell their panel, put in it.</summary>
+    static void Into(GameObject panel, params Component[] widgets)
+    {
+        foreach (Component w in widgets) w.transform.SetParent(panel.transform, false);
+    }
+
+    /// <summary>Buttons of the scene wired to the controller's methods: ("tradeButton", "MakeChange"); one the scene leaves out can't be pressed.</summary>
     static void WireButtons(Component c, params string[] pairs)
     {
         for (int i = 0; i < pairs.Length; i += 2)
-            Wire((Button)c.GetType().GetField(pairs[i]).GetValue(c), c, pairs[i + 1]);
+        {
+            if (c.GetType().GetField(pairs[i]).GetValue(c) is Button b) Wire(b, c, pairs[i + 1]);
+            else leftOut.Add((c, pairs[i + 1]));
+        }
     }
 
     static GameObject Body(GameObject g, string tag, int layer, float scale, Vector2 size)
@@ -176,8 +185,20 @@ public static partial class Scenes
         home.rooms = Enumerable.Range(0, 8).Select(i => Child(home, "room" + i, null)).ToArray();
         home.rooms[0].SetActive(true);
         home.zagons = Enumerable.Range(0, 2).Select(i => Child(home, "zagon" + i, null)).ToArray();
+        // Offline there are no ratings, so no rating button.
+        if (offline) AutoFill.LeaveUnset(home, "ratingButton");
         Dress(home);
+        Wire(home.nextdayButton, home, "NextDay");
+        Wire(home.speedButton, home, "ChangeSpeed").gameObject.SetActive(true);
+        Wire(home.awardButton, home, "AwardOpen");
         home.topPanel.SetActive(true);
+        Into(home.lotteryWinPanel, home.lotteryLose);
+        Into(home.peopleExpPoints, home.peopleExpPointsCounter);
+        Into(home.zombiesPanel, home.zombieContent, home.zombieCount);
+        Into(home.gameoverPanel, home.livedDays, home.killedZombies, home.lostSurvs, home.highscore.transform, home.totalScore);
+        Into(home.changePanel, home.tradeDecision);
+        Into(home.buildPanel, home.roomcostStone, home.roomcostMetal, home.carcostDetails, home.safecostDetails, home.gen2costDetails);
+        Into(home.lotteryPanel, home.ticketsCount);
         // The brigade's list outlives its panel: GotoBattle reads it after the panel closes.
         home.battlePeopleContent.SetParent(home.battlePanel.transform, false);
         OnlineLottery lottery = home.lotteryWheelPanel.AddComponent<OnlineLottery>();

@@ -61,11 +61,19 @@ public static partial class Scenes
         home.gameoverPanel = Child(home, "gameoverPanel", typeof(GameOverHD));
         home.gameoverPanel.SetActive(false);
         ui.survItem = Prefab("survItem", "Untagged", typeof(SurvItemHD));
-        ui.gunItem = Prefab("gunItem", "Untagged", typeof(GunItemHD));
+        GunItemHD gunItem = Prefab("gunItem", "Untagged", typeof(GunItemHD)).GetComponent<GunItemHD>();
+        AutoFill.Fill(gunItem);
+        Wire(gunItem.cgbutton, gunItem, "GunChangeButton");
+        ui.gunItem = gunItem.gameObject;
         ui.raidItem1 = Prefab("raidItem1", "Untagged", typeof(RaidItem1HD));
         ui.raidItem2 = Prefab("raidItem2", "Untagged", typeof(RaidItem2HD));
         Dress(home, 3);
+        // The award button is one object of the home and the UI: the home shows it at night, the UI's award hides it.
+        ui.awardButton = home.awardButton;
         Dress(ui);
+        Wire(home.nextdayButton, home, "NextDay");
+        Wire(home.speedButton, home, "ChangeSpeed").gameObject.SetActive(true);
+        Wire(home.awardButton, ui, "AwardOpen");
         HeldButtons(ui);
         // The home's buttons open the UI's panels.
         Wire(home.buildButton, ui, "BuildOpen");
@@ -92,14 +100,19 @@ public static partial class Scenes
         MainCamera();
         RaidHD raid = Obj("RaidHD", typeof(RaidHD), typeof(RoomCheck), typeof(AudioSource)).GetComponent<RaidHD>();
         raid.survPrefab = Trigger(Prefab("Survivor", "Surv", typeof(SurvControllerRaidHD)), "Surv", 10, 0.2f, new Vector2(4f, 8f), false);
+        // Fighters' prefabs are inactive: the code sets up each copy, then activates it.
+        raid.survPrefab.SetActive(false);
         raid.zombiePrefab = Trigger(Prefab("Zombie", "Enemy", typeof(EnemyControllerRaidHD)), "Enemy", 12, 0.2f, new Vector2(4f, 8f), true);
         raid.zombiePrefab.GetComponent<EnemyControllerRaidHD>().MoveSpeed = 0.5f;
         raid.housePrefab = Prefab("housePrefab", "Untagged", typeof(RaidHouse), typeof(Button));
+        Wire(raid.housePrefab.GetComponent<Button>(), raid.housePrefab.GetComponent<RaidHouse>(), "InDaHouse");
         raid.raidtile = Prefab("raidtile", "Untagged", typeof(SurvItemHD));
         raid.mebeldown = Enumerable.Range(0, 4).Select(i => Prefab("mebeldown" + i, "Mebel")).ToArray();
         raid.mebeltop = Enumerable.Range(0, 4).Select(i => Prefab("mebeltop" + i, "Mebel")).ToArray();
         Dress(raid, 4);
         raid.mapPanel.SetActive(true);
+        Into(raid.completePanel, raid.fbullets, raid.ffood, raid.fwater, raid.fwood, raid.fstone, raid.fmetal, raid.fmeds, raid.fguns, raid.fpeople, raid.lbullets, raid.lmeds, raid.lguns, raid.lpeople);
+        Into(raid.gameoverPanel, raid.killed, raid.days, raid.dead, raid.score, raid.highscore);
     }
 
     /// <summary>The meeting with another group: both sides' fighters and the end check.</summary>
@@ -112,7 +125,19 @@ public static partial class Scenes
         battle.enemyPrefabs = Enumerable.Range(0, 3).Select(i => Prefab("Enemy" + i, "Enemy", typeof(EnemyControllerBattleHD), typeof(BoxCollider2D))).ToArray();
         foreach (GameObject e in battle.enemyPrefabs) e.layer = 12;
         foreach (GameObject s in battle.survPrefabs) s.layer = 10;
+        foreach (GameObject g in battle.survPrefabs.Concat(battle.enemyPrefabs)) g.SetActive(false);
         battle.gameoverPanel = Child(battle, "gameoverPanel", null);
         Dress(battle, 4);
+        Into(battle.resultsPanel, battle.lpeople, battle.lguns, battle.lbullets, battle.lmeds, battle.fguns, battle.fbullets, battle.fmeds);
+        Into(battle.gameoverPanel, battle.killed, battle.days, battle.dead, battle.score, battle.highscore);
+        Into(battle.enemiesPanel, battle.requestbullets, battle.requestmeds);
+        Into(battle.changePanel, battle.chbullets, battle.chmeds, battle.chheader, battle.gunpic);
+        // Each panel's buttons: the friends trade (changebutton), the others pay; both may fight.
+        battle.changebutton.transform.SetParent(battle.friendsPanel.transform, false);
+        Wire(battle.changebutton, battle, "LoadChange");
+        foreach (var (panel, method) in new[] { (battle.friendsPanel, "StartFight"), (battle.friendsPanel, "GoHome"), (battle.enemiesPanel, "StartFight"),
+            (battle.enemiesPanel, "Pay"), (battle.changePanel, "ChangeYes"), (battle.changePanel, "ChangeNo"), (battle.warningPanel, "WarningOk"),
+            (battle.resultsPanel, "GoHome"), (battle.gameoverPanel, "GotoMain"), (battle.gameoverPanel, "DoShare") })
+            Wire(Child(battle, method + "Button", typeof(Button)).GetComponent<Button>(), battle, method).transform.SetParent(panel.transform, false);
     }
 }

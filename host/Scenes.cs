@@ -12,8 +12,14 @@ using UnityEngine.UI;
 /// </summary>
 public static partial class Scenes
 {
+    /// <summary>Methods whose button the scene leaves out: (component, method).</summary>
+    static readonly List<(Component, string)> leftOut = new List<(Component, string)>();
+
+    public static bool LeftOut(Component target, string method) { return leftOut.Contains((target, method)); }
+
     public static void Register()
     {
+        leftOut.Clear();
         Runtime.RegisterTags("Loader", "Surv", "Enemy", "Fence", "Block", "Pins", "Mebel", "Blood");
         Runtime.RegisterAsset(Load<GunsData>("GunsData.json", FillGuns));
         Runtime.RegisterAsset(Load<CountriesData>("CountriesData.json", c => c.countrydata.ForEach(d => d.flag = Blank(d.code))));
@@ -103,9 +109,9 @@ public static partial class Scenes
     }
 
     /// <summary>A button that the code shows and hides as an object, wired to the method its click calls.</summary>
-    static void Wire(GameObject button, Component target, string method)
+    static Button Wire(GameObject button, Component target, string method)
     {
-        Wire(button.GetComponent<Button>() ?? button.AddComponent<Button>(), target, method);
+        return Wire(button.GetComponent<Button>() ?? button.AddComponent<Button>(), target, method);
     }
 
     /// <summary>The scene's buttons whose click calls target's method (with that argument, where the button gives one).</summary>
@@ -127,6 +133,8 @@ public static partial class Scenes
         UnityEngine.Object.DontDestroyOnLoad(g);
         Ads ads = g.GetComponent<Ads>();
         ads.gdprPanel = Child(ads, "gdprPanel", null);
+        foreach (string answer in new[] { "true", "false" })
+            Wire(Child(ads, "gdpr" + answer, typeof(Button)).GetComponent<Button>(), ads, "SetGDPR", answer).transform.SetParent(ads.gdprPanel.transform, false);
         Text consent = new GameObject("gdprText", typeof(Text)).GetComponent<Text>();
         consent.text = "gdpr";
         consent.transform.SetParent(ads.gdprPanel.transform, false);
@@ -142,6 +150,7 @@ public static partial class Scenes
         foreach (string method in new[] { "PlayCampaign", "PlayOffline", "PlayOnline", "LogOut", "NickOK" })
             Wire(Child(menu, method + "Button", typeof(Button)).GetComponent<Button>(), menu, method);
         menu.countryDrop.transform.SetParent(menu.nickPanel.transform, false);
+        menu.transform.Find("NickOKButton").SetParent(menu.nickPanel.transform, false);
     }
 
     /// <summary>Zombies walk in from the left, one by one; parallax layers scroll behind them.</summary>

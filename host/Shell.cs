@@ -138,6 +138,7 @@ public class Shell
         }
         // A store's callback, not a button: no store exists here, so only a test calls it.
         if (method == "BuyProduct") throw new ArgumentException("BuyProduct is a store's callback, not a button");
+        if (Scenes.LeftOut(target, method)) return "(no button for " + method + " in this scene)";
         List<Button> wired = Scenes.WiredTo(target, method, words.Length > 1 ? words[1] : null);
         if (wired.Count > 0 && !wired.Any(CanPress)) return "(the button for " + method + " can't be pressed)";
         string[] given = words.Length > 1 ? words[1].Split(' ') : new string[0];

@@ -396,7 +396,7 @@ public class BaseEveningTests : BaseFixture
 {
 
     [Fact]
-    public void TheWaveEndsInANightWithANewTraderAndEventsThenNextDayStartsTheNext()
+    public void TheWaveEndsInANightWithANewTraderEventsAndAnAwardThenNextDayStartsTheNext()
     {
         Play.Seed = 4;
         Shell shell = BaseTests.StartWith("OfflineHome", z => { z.blts = 500; z.trdr.blts = 0; z.trdr.food = 0; });
@@ -414,6 +414,13 @@ public class BaseEveningTests : BaseFixture
         Assert.True(Home.eventPanel.activeSelf);
         shell.Run("click OnlineHome.EventClose");
         Assert.False(Home.eventPanel.activeSelf);
+        // The night's award: asked, declined, and its panel closed.
+        shell.Run("click OnlineHome.AwardOpen");
+        Assert.True(Home.awardaskPanel.activeSelf);
+        shell.Run("click OnlineHome.AwardNo");
+        Assert.False(Home.awardaskPanel.activeSelf);
+        shell.Run("click OnlineHome.AwardClose");
+        Assert.False(Home.awardPanel.activeSelf);
         shell.Wait(2f);
         shell.Run("click OnlineHome.NextDay");
         shell.Wait(5f);
@@ -423,7 +430,7 @@ public class BaseEveningTests : BaseFixture
     }
 
     [Fact]
-    public void TheBaseSharesAPictureAndTheAwardCanBeDeclinedOrClosed()
+    public void TheBaseSharesAPicture()
     {
         var output = new StringWriter();
         Console.SetOut(output);
@@ -436,12 +443,6 @@ public class BaseEveningTests : BaseFixture
         Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
         Assert.True(File.Exists(Path.Combine(Application.dataPath, "shared.png")));
         Assert.Matches("startActivity|\\[share\\]", output.ToString());
-        shell.Run("click OnlineHome.AwardOpen");
-        Assert.True(Home.awardaskPanel.activeSelf);
-        shell.Run("click OnlineHome.AwardNo");
-        Assert.False(Home.awardaskPanel.activeSelf);
-        shell.Run("click OnlineHome.AwardClose");
-        Assert.False(Home.awardPanel.activeSelf);
         shell.Run("click OnlineHome.BuildOpen");
         shell.Run("click OnlineHome.CloseAllPanels");
         Assert.False(Home.buildPanel.activeSelf);

@@ -58,6 +58,7 @@ public class CampaignTests
         Object.FindObjectOfType<XML>().Load();
         Assert.Equal((false, 4), (Save.isDay, Save.killed));
         shell.Run("click HomeHD.NextDay");
+        Assert.Contains("can't be pressed", shell.Run("click HomeHD.NextDay"));
         shell.Wait(12f);
         Assert.Equal(2, Save.day);
         Assert.Equal(10, Home.waveSlider.maxValue);
@@ -204,7 +205,7 @@ public class CampaignPanelsTests
     [Fact]
     public void SpeedCyclesAndPauseKeepsTheVolumes()
     {
-        Shell shell = Night();
+        Shell shell = CampaignTests.Start("Scene1", z => { });
         shell.Run("click HomeHD.ChangeSpeed");
         shell.Run("click HomeHD.ChangeSpeed");
         Assert.Equal(4f, Time.timeScale);
@@ -307,6 +308,7 @@ public class CampaignRaidTests
         Assert.True(Raid.mapPanel.activeSelf);
         Assert.True(Save.raidbullets < 300 + int.Parse(Raid.fbullets.text));
         shell.Run("click RaidHD.CloseRaidResults");
+        Assert.Contains("can't be pressed", shell.Run("click RaidHouse#0.InDaHouse"));
         shell.Run("click RaidHouse#1.InDaHouse");
         shell.Wait(1f);
         shell.Run("click RaidHouse#2.InDaHouse");
@@ -398,6 +400,8 @@ public class CampaignRaidTests
         Assert.True(File.Exists(Path.Combine(Application.dataPath, "shared.png")));
         shell = Start("Battle", 0);
         File.Delete(Path.Combine(Application.dataPath, "shared.png"));
+        Assert.Contains("can't be pressed", shell.Run("click BattleHD.DoShare"));
+        shell.Run("click BattleHD.GameOver");
         shell.Run("click BattleHD.DoShare");
         shell.Wait(0.1f);
         Console.SetOut(new System.IO.StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });

@@ -54,11 +54,17 @@ namespace UnityEngine
     {
         static bool IsPrefabName(string n) { return n.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0; }
 
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Component, HashSet<string>> leftUnset = new System.Runtime.CompilerServices.ConditionalWeakTable<Component, HashSet<string>>();
+
+        /// <summary>A reference that the scene leaves empty, as a field left unset in the editor.</summary>
+        public static void LeaveUnset(Component c, string field) { leftUnset.GetOrCreateValue(c).Add(field); }
+
         public static void Fill(Component c)
         {
             if (c is Transform || c.destroyed) return;
             foreach (FieldInfo f in SerializedFields.Fields(c.GetType()))
             {
+                if (leftUnset.TryGetValue(c, out HashSet<string> unset) && unset.Contains(f.Name)) continue;
                 if (f.DeclaringType.Namespace != null && f.DeclaringType.Namespace.StartsWith("UnityEngine")) continue;
                 Type t = f.FieldType;
                 object value = f.GetValue(c);
