@@ -63,7 +63,8 @@ public static partial class Scenes
         ui.survItem = Prefab("survItem", "Untagged", typeof(SurvItemHD));
         GunItemHD gunItem = Prefab("gunItem", "Untagged", typeof(GunItemHD)).GetComponent<GunItemHD>();
         AutoFill.Fill(gunItem);
-        Wire(gunItem.cgbutton, gunItem, "GunChangeButton");
+        // A row can be swapped only where the code enables it (for a survivor, the player's gun's row).
+        Wire(gunItem.cgbutton, gunItem, "GunChangeButton").enabled = false;
         ui.gunItem = gunItem.gameObject;
         ui.raidItem1 = Prefab("raidItem1", "Untagged", typeof(RaidItem1HD));
         ui.raidItem2 = Prefab("raidItem2", "Untagged", typeof(RaidItem2HD));
