@@ -144,7 +144,6 @@ public static partial class Scenes
     static void MainMenu()
     {
         if (GameObject.FindGameObjectWithTag("Loader") == null) LoaderObject();
-        Obj("Save", typeof(OnlineJSON));
         MainMenu menu = Obj("MainMenu", typeof(MainMenu)).GetComponent<MainMenu>();
         Dress(menu);
         foreach (string method in new[] { "PlayCampaign", "PlayOffline", "PlayOnline", "LogOut", "NickOK" })

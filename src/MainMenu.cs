@@ -11,7 +11,6 @@ using UnityEngine.UI;
 /// </summary>
 public class MainMenu : MonoBehaviour
 {
-    public OnlineJSON json;
     public CountriesData countriesData;
     public InputField emailField, passField;
     public GameObject nickPanel;
@@ -137,7 +136,7 @@ public class MainMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// With no base in the database the player starts from OnlineJSON's own first base.
+    /// With no base in the database the player starts from the game's first base.
     /// </summary>
     IEnumerator OpenBase()
     {
@@ -150,9 +149,8 @@ public class MainMenu : MonoBehaviour
         }
         if (!firebase.snapshot.Exists)
         {
-            json.Load();
             firebase.isWorking = true;
-            firebase.CreateZFHDData(json.GetZFHDJSON());
+            firebase.CreateZFHDData(FirstBase());
             yield return Done();
             if (firebase.haveErrors)
             {
@@ -163,5 +161,22 @@ public class MainMenu : MonoBehaviour
         loader.SetZFHDJSON(null);
         loader.leveltype = Loader.LevelType.OnlineHome;
         SceneManager.LoadScene("Loading");
+    }
+
+    /// <summary>
+    /// Day 1 with 200 bullets, 10 of each stock and one survivor with a Makarov, as OnlineJSON's
+    /// first run and OnlineHome's online reset make it; the device's offline save is not touched.
+    /// </summary>
+    static OnlineJSON.ZFHDJSON FirstBase()
+    {
+        string id = OnlineHelpers.GenerateShortID();
+        return new OnlineJSON.ZFHDJSON
+        {
+            isd = true, day = 1, blts = 200, food = 10, wtr = 10, wood = 10, stn = 10, mtl = 10, meds = 10, rms = 1,
+            ppl = new List<OnlineJSON.OnlinePeople> { new OnlineJSON.OnlinePeople { name = Names.GenerateName(), skin = Random.Range(0, 50), id = id, posx = 5.7f.ToString("F3", CultureInfo.InvariantCulture.NumberFormat), posy = (-3.8f).ToString("F3", CultureInfo.InvariantCulture.NumberFormat), lvl = 1, exp = 0f.ToString("F2", CultureInfo.InvariantCulture.NumberFormat) } },
+            guns = new List<OnlineJSON.OnlineGuns> { new OnlineJSON.OnlineGuns { gun = GunsData.GunType.Makarov, own = id, hp = 100 } },
+            zmbs = new List<OnlineJSON.OnlineZZ>(),
+            fncs = new List<OnlineJSON.OnlineFences>()
+        };
     }
 }

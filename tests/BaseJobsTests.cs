@@ -255,6 +255,7 @@ public class BaseNightTests : BaseFixture
         shell.Run("click OnlineHome.ResetProgress");
         shell.Run("click OnlineHome.ResetProgressYesOffline");
         shell.Wait(1.5f);
+        Runtime.Build(() => Scenes.Obj("Save", typeof(OnlineJSON)));
         OnlineJSON json = Object.FindObjectOfType<OnlineJSON>();
         json.Load();
         Assert.Equal((1, 200), (json.GetZFHDJSON().day, json.GetZFHDJSON().blts));

@@ -50,7 +50,14 @@ public class MainMenuTests
     [Fact]
     public void OnlineSignUpMakesAPlayerAndAFirstBaseThenSignInFindsThem()
     {
-        Shell shell = Play.Start("MainMenu");
+        // The device holds an offline base, which a new account neither takes nor changes.
+        OnlineJSON json = Play.Component<OnlineJSON>();
+        json.Load();
+        json.GetZFHDJSON().blts = 188;
+        json.Save();
+        string offline = Path.Combine(Application.dataPath, "zfhd.data");
+        byte[] kept = File.ReadAllBytes(offline);
+        Shell shell = Shell.Start("MainMenu");
         string store = Path.Combine(Application.dataPath, "firebase.json");
         shell.Wait(0.2f);
         Play.SignIn(shell, "", "secret1");
@@ -70,6 +77,8 @@ public class MainMenuTests
         Assert.Contains("\"nick\":\"Eva\"", saved);
         Assert.Contains("\"cntr\":" + Object.FindObjectOfType<OnlineHome>().countriesData.countrydata.FindIndex(c => c.name == "Germany"), saved);
         Assert.Contains("\"day\":1", saved);
+        Assert.Contains("\"blts\":200", saved);
+        Assert.Equal(kept, File.ReadAllBytes(offline));
         shell.Wait(1f);
         OnlineJSON.ZFHDJSON first = Object.FindObjectOfType<OnlineHome>().GetZFHDJSON();
 

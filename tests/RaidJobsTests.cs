@@ -256,6 +256,7 @@ public class OnlineRaidTests
     static void Opponents(Shell shell, int count)
     {
         FirebaseZFHD fb = Object.FindObjectOfType<FirebaseZFHD>();
+        Runtime.Build(() => Scenes.Obj("Save", typeof(OnlineJSON)));
         OnlineJSON json = Object.FindObjectOfType<OnlineJSON>();
         for (int i = 0; i < count; i++)
         {
