@@ -27,6 +27,11 @@ public class BotsTests
         Assert.False(Gen.ruToggle.isOn);
         shell.Run("click BotsGenerator.PlayerRandom");
         Assert.Equal(Locale.Lang.EN, Locale.currentLanguage);
+        Assert.Matches("^[A-Za-z]+ [A-Za-z]+$", Gen.nickField.text);
+        Assert.Matches("^[a-z0-9]+$", Gen.loginField.text);
+        shell.Run("set BotsGenerator.ruToggle true");
+        shell.Run("click BotsGenerator.PlayerRandom");
+        Assert.Matches("^[А-Яа-яё]+ [А-Яа-яё]+$", Gen.nickField.text);
         Assert.Matches("^[a-z0-9]+$", Gen.loginField.text);
         Assert.True(Gen.passField.text.Length >= 6);
         shell.Run("set BotsGenerator.nickField Rex");
