@@ -184,7 +184,18 @@ public static partial class Scenes
         home.roomCollider = room;
         home.rooms = Enumerable.Range(0, 8).Select(i => Child(home, "room" + i, null)).ToArray();
         home.rooms[0].SetActive(true);
-        home.zagons = Enumerable.Range(0, 2).Select(i => Child(home, "zagon" + i, null)).ToArray();
+        // The pens, right of the house, each showing its captured zombies.
+        GameObject captive = Prefab("ZagonZombie", "Zagon", typeof(ZagonZombie));
+        home.zagons = Enumerable.Range(0, 2).Select(i =>
+        {
+            GameObject g = Child(home, "zagon" + i, null);
+            g.transform.position = new Vector3(18f + 4f * i, -4f, 0);
+            OnlineZagon pen = g.AddComponent<OnlineZagon>();
+            pen.zombiePrefab = captive;
+            pen.leftBound = 16.5f + 4f * i;
+            pen.rightBound = 19.5f + 4f * i;
+            return g;
+        }).ToArray();
         // Offline there are no ratings, so no rating button.
         if (offline) AutoFill.LeaveUnset(home, "ratingButton");
         Dress(home);

@@ -20,7 +20,7 @@ public static partial class Scenes
     public static void Register()
     {
         leftOut.Clear();
-        Runtime.RegisterTags("Loader", "Surv", "Enemy", "Fence", "Block", "Pins", "Mebel", "Blood");
+        Runtime.RegisterTags("Loader", "Surv", "Enemy", "Fence", "Block", "Pins", "Mebel", "Blood", "Zagon");
         Runtime.RegisterAsset(Load<GunsData>("GunsData.json", FillGuns));
         Runtime.RegisterAsset(Load<CountriesData>("CountriesData.json", c => c.countrydata.ForEach(d => d.flag = Blank(d.code))));
         Runtime.RegisterAsset(SpriteSet<PeopleData>());

@@ -144,6 +144,7 @@ public class BasePeopleTests : BaseFixture
             z.zmbs.Add(new OnlineJSON.OnlineZZ { id = "b", skin = 1, hp = "75.0", exp = "30.0", lvl = 2 });
             z.zmbs.Add(new OnlineJSON.OnlineZZ { id = "c", skin = 2, hp = "50.0", exp = "10.0", lvl = 1 });
         });
+        Assert.Equal(3, Play.Tagged("Zagon").Length);
         shell.Run("click OnlineHome.ZombiesOpen");
         shell.Run("click OnlineZombieItem#0.OpenZombieFeed");
         foreach (OnlineZombieItem item in Home.zombiefeedContent.GetComponentsInChildren<OnlineZombieItem>()) item.zcheck.isOn = true;
@@ -155,6 +156,9 @@ public class BasePeopleTests : BaseFixture
         shell.Wait(5f);
         shell.Run("click OnlineHome.CloseZombieUpgrade");
         Assert.False(Home.zombieupgradePanel.activeSelf);
+        // The pen shows the one zombie left, in its skin.
+        shell.Wait(0.1f);
+        Assert.Equal("head1", Assert.Single(Object.FindObjectsOfType<ZagonZombie>()).head.sprite.name);
         shell.Run("click OnlineHome.CloseZombieFeed");
         shell.Run("click OnlineHome.ZombiesClose");
         Assert.False(Home.zombiesPanel.activeSelf);
