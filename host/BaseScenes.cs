@@ -315,7 +315,7 @@ public static partial class Scenes
         g.tag = "Fence";
         g.transform.position = new Vector3(x, -4.2f, 0);
         OnlineBattleFence fence = g.GetComponent<OnlineBattleFence>();
-        fence.selector = Child(fence, "selector", typeof(Transform));
+        fence.selector = Child(fence, "selector", typeof(Button));
         fence.selector.transform.localPosition = new Vector3(0, 0.3f, 0);
         return fence;
     }

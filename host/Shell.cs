@@ -128,9 +128,10 @@ public class Shell
         FieldInfo field = target.GetType().GetField(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         if (field != null)
         {
-            // A button that the component holds: pressing it does what its listeners do.
+            // A button that the component holds, or the n-th row of a list it holds: pressing it does what its listeners do.
             object held = field.GetValue(target);
-            Button button = held as Button ?? (held as GameObject)?.GetComponent<Button>();
+            Button button = held as Button ?? (held as GameObject)?.GetComponent<Button>()
+                ?? (held is Transform list && words.Length > 1 ? list.GetChild(int.Parse(words[1])).GetComponent<Button>() : null);
             if (button == null) throw new ArgumentException(words[0] + " is not a button");
             if (!CanPress(button)) return "(" + method + " can't be pressed)";
             button.onClick.Invoke();

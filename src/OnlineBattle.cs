@@ -43,6 +43,7 @@ public class OnlineBattle : MonoBehaviour
     private Dictionary<string, GameObject> selectors = new Dictionary<string, GameObject>();
     private bool isFight;
     private float timetocheck;
+    private OnlineBattleSurv picked;
 
     void Start()
     {
@@ -71,6 +72,7 @@ public class OnlineBattle : MonoBehaviour
                 ours.Add(surv);
                 GameObject selector = Instantiate(selectorPrefab, selectorContent);
                 selector.GetComponentInChildren<Text>().text = man.name;
+                selector.GetComponent<Button>().onClick.AddListener(() => Pick(surv));
                 selectors.Add(man.id, selector);
                 if (brigade < ourfences.Count)
                 {
@@ -78,6 +80,10 @@ public class OnlineBattle : MonoBehaviour
                 }
                 brigade++;
             }
+        }
+        foreach (OnlineBattleFence fence in ourfences)
+        {
+            fence.selector.GetComponent<Button>().onClick.AddListener(() => MoveTo(fence));
         }
         enemyjson = Enemies(brigade);
         for (int i = 0; i < enemyjson.ppl.Count; i++)
@@ -111,6 +117,29 @@ public class OnlineBattle : MonoBehaviour
         fence.LockFence();
         fence.surv = surv;
         surv.SetPosition(fence.selector.transform.position);
+    }
+
+    void Pick(OnlineBattleSurv surv)
+    {
+        sound.PlayOneShot(click);
+        picked = surv;
+    }
+
+    /// <summary>
+    /// The picked fighter leaves his cover for the free one pressed.
+    /// </summary>
+    void MoveTo(OnlineBattleFence fence)
+    {
+        sound.PlayOneShot(click);
+        if (picked == null)
+        {
+            return;
+        }
+        if (picked.fence != null)
+        {
+            picked.fence.FreeFence();
+        }
+        TakeCover(picked, fence);
     }
 
     /// <summary>
@@ -149,6 +178,10 @@ public class OnlineBattle : MonoBehaviour
         if (selectors.TryGetValue(peopleID, out selector))
         {
             selector.SetActive(false);
+        }
+        if (picked != null && picked.peopleID == peopleID)
+        {
+            picked = null;
         }
     }
 

@@ -55,6 +55,14 @@ public class BattleTests
         Assert.Equal(3, Battle.ourfences.Count(f => f.isLocked));
         Assert.All(fighters.Where(f => !f.isEnemy), f => Assert.True(f.onPosition));
         Assert.True(Battle.enemyfences.Count(f => f.isLocked) >= 2);
+        // The second fighter, picked, moves to the free fifth cover; his own is freed.
+        Assert.Contains("can't be pressed", shell.Run("click OnlineBattleFence#1.selector"));
+        shell.Run("click OnlineBattle.selectorContent 1");
+        shell.Run("click OnlineBattleFence#4.selector");
+        shell.Wait(5f);
+        OnlineBattleSurv second = Battle.ourfences[4].surv;
+        Assert.True(second.onPosition && !Battle.ourfences[1].isLocked);
+        Assert.Equal(Battle.ourfences[4].selector.transform.position.x, second.transform.position.x, 2);
     }
 
     [Fact]
