@@ -449,10 +449,9 @@ public class HomeHD : MonoBehaviour {
             // both are plain comparisons.
             if (xml.zfhdxml.food == 0 & count != 0) {
                 var rnd = Random.Range (0, 2);
-                if (rnd == 1) {
+                if (rnd == 1 && xml.zfhdxml.people.Count > 0) {
                     count--;
                     // deadID is drawn only from people, so the player never dies of hunger here.
-                    // If people is empty, Random.Range(0, 0) returns 0 and the index throws.
                     int deadID = Random.Range (0, xml.zfhdxml.people.Count);
 
                     var obj = Instantiate (deadPrefab, canvas);
@@ -483,7 +482,7 @@ public class HomeHD : MonoBehaviour {
             }
             if (xml.zfhdxml.water == 0 & count != 0) {
                 var rnd = Random.Range (0, 2);
-                if (rnd == 1) {
+                if (rnd == 1 && xml.zfhdxml.people.Count > 0) {
                     count--;
                     int deadID = Random.Range (0, xml.zfhdxml.people.Count);
 

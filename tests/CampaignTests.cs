@@ -46,6 +46,17 @@ public class CampaignTests
     }
 
     [Fact]
+    public void ANightWithoutFoodOrWaterAndOnlyThePlayerEndsSaved()
+    {
+        // Seed 2 draws a death from the empty people list.
+        Play.Seed = 2;
+        Shell shell = Start("Scene1", z => { z.food = 0; z.water = 0; z.blocksType = BlocksHD.BlocksType.Iron; z.blocksHealth = 1800; });
+        for (int i = 0; i < 30 && Save.isDay; i++) shell.Wait(5f);
+        Object.FindObjectOfType<XML>().Load();
+        Assert.Equal((false, Save.people.Count + 1, 0), (Save.isDay, Save.actions, Save.dead));
+    }
+
+    [Fact]
     public void TheWaveIsShotCountedAndSavedThenNextDayBringsABiggerOne()
     {
         Play.Seed = 1;
