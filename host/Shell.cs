@@ -29,9 +29,10 @@ public class Shell
         if (scene != "MainMenu" && GameObject.FindGameObjectWithTag("Loader") == null)
         {
             Runtime.Build(Scenes.LoaderObject);
+            GameObject loader = GameObject.FindGameObjectWithTag("Loader");
             // As MainMenu's Start does, the database is set going before a scene uses it.
-            Runtime.Run(() => GameObject.FindGameObjectWithTag("Loader").GetComponent<FirebaseZFHD>().Initialize());
-            if (scene == "OnlineRaid" || scene == "OnlineBattle") HandBase();
+            Runtime.Run(loader.GetComponent<FirebaseZFHD>().Initialize);
+            if (scene == "OnlineRaid" || scene == "OnlineBattle") HandBase(loader);
         }
         Runtime.Run(() => Runtime.LoadScene(scene));
         Runtime.Step();
@@ -39,9 +40,8 @@ public class Shell
     }
 
     /// <summary>What OnlineHome hands on to its raid and battle: the signed-in player's base, read from the database.</summary>
-    static void HandBase()
+    static void HandBase(GameObject loader)
     {
-        GameObject loader = GameObject.FindGameObjectWithTag("Loader");
         FirebaseZFHD firebase = loader.GetComponent<FirebaseZFHD>();
         if (Firebase.Auth.FirebaseAuth.DefaultInstance.CurrentUser == null) return;
         Runtime.Run(firebase.GetZFHDData);
