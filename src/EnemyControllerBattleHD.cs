@@ -215,9 +215,10 @@ public class EnemyControllerBattleHD : MonoBehaviour
                     // Shotguns first check with a thin cast. The shot effects play once and then
                     // up to four spread pellets each roll their own hit.
                     RaycastHit2D hit = Physics2D.CircleCast(rayPoint, 0.2f, Vector2.right, distance + 0.5f, mask);
-                    if (hit.collider != null)
+                    if (hit.collider != null && battleHD.enemybullets > 0)
                     {
-                        if (clip > 0)
+                        bool fired = clip > 0;
+                        if (fired)
                         {
                             sound.PlayOneShot(shootClip);
                             anim.SetTrigger("Shoot");
@@ -236,7 +237,7 @@ public class EnemyControllerBattleHD : MonoBehaviour
                             RaycastHit2D hit2 = Physics2D.CircleCast(rayPoint, 0.2f, Quaternion.Euler(0, 0, Random.Range(-10.1f, 10.1f)) * Vector3.right, distance + 0.5f, mask);
                             if (hit2.collider != null && battleHD.enemybullets > 0)
                             {
-                                if (clip > 0)
+                                if (fired)
                                 {
                                     hit2.collider.GetComponent<SurvControllerBattleHD>().TakeDamage(damage);
                                     battleHD.enemybullets -= 1;

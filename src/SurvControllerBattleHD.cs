@@ -232,11 +232,12 @@ public class SurvControllerBattleHD : MonoBehaviour
                     else
                     {
                         RaycastHit2D hit1 = Physics2D.CircleCast(rayPoint, 0.2f, Vector2.left, distance+0.5f, mask);
-                        if (hit1.collider != null)
+                        if (hit1.collider != null && battleHD.xml.zfhdxml.raidbullets > 0)
                         {
                             // The visible shot and clip decrement happen once per trigger pull;
                             // the four pellet casts below only deal damage.
-                            if (clip > 0)
+                            bool fired = clip > 0;
+                            if (fired)
                             {
                                 sound.PlayOneShot(shootClip);
                                 anim.SetTrigger("Shoot");
@@ -253,7 +254,7 @@ public class SurvControllerBattleHD : MonoBehaviour
                                 RaycastHit2D hit = Physics2D.CircleCast(rayPoint, 0.2f, Quaternion.Euler(0, 0, Random.Range(-10.1f, 10.1f)) * Vector2.left, distance+0.5f, mask);
                                 if (hit.collider != null && battleHD.xml.zfhdxml.raidbullets > 0)
                                 {
-                                    if (clip > 0)
+                                    if (fired)
                                     {
                                         hit.collider.GetComponent<EnemyControllerBattleHD>().TakeDamage(damage);
                                         battleHD.xml.zfhdxml.raidbullets -= 1;

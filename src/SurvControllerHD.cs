@@ -198,9 +198,10 @@ public class SurvControllerHD : MonoBehaviour
                     else
                     {
                         RaycastHit2D hit1 = Physics2D.CircleCast(rayPoint, 0.2f, Vector2.left, distance+0.5f, mask);
-                        if (hit1.collider != null)
+                        if (hit1.collider != null && homeHD.xml.zfhdxml.bullets > 0)
                         {
-                            if (clip > 0)
+                            bool fired = clip > 0;
+                            if (fired)
                             {
                                 sound.PlayOneShot(shootClip);
                                 anim.SetTrigger("Shoot");
@@ -218,7 +219,7 @@ public class SurvControllerHD : MonoBehaviour
                                 RaycastHit2D hit = Physics2D.CircleCast(rayPoint, 0.2f, Quaternion.Euler(0, 0, Random.Range(-10.1f, 10.1f)) * Vector2.left, distance+0.5f, mask);
                                 if (hit.collider != null && homeHD.xml.zfhdxml.bullets > 0)
                                 {
-                                    if (clip > 0)
+                                    if (fired)
                                     {
                                         hit.collider.GetComponent<EnemyControllerHD>().TakeDamage(damage);
                                         homeHD.xml.zfhdxml.bullets -= 1;

@@ -237,9 +237,10 @@ public class SurvControllerRaidHD : MonoBehaviour {
 						// casts below each spread up to about 10 degrees and each one that hits
 						// costs one raid bullet.
 						RaycastHit2D hit = Physics2D.CircleCast (rayPoint, 0.2f, Vector3.left, distance + 0.5f, mask);
-						if (hit.collider != null) {
+						if (hit.collider != null && raidHD.xml.zfhdxml.raidbullets > 0) {
 
-							if (clip > 0) {
+							bool fired = clip > 0;
+							if (fired) {
 								sound.PlayOneShot (shootClip);
 								anim.SetTrigger ("Shoot");
 								timeToFire = Time.time + fireRate;
@@ -252,9 +253,9 @@ public class SurvControllerRaidHD : MonoBehaviour {
 								for (int i = 0; i < 4; i++) {
 									RaycastHit2D hit2 = Physics2D.CircleCast (rayPoint, 0.2f, (Quaternion.Euler (0, 0, UnityEngine.Random.Range (-10.1f, 10.1f)) * Vector3.left), distance + 0.5f, mask);
 									if (hit2.collider != null && raidHD.xml.zfhdxml.raidbullets > 0) {
-										// An empty clip in the pellet loop starts a reload and
-										// drops the rest of the pellets.
-										if (clip > 0) {
+										// A pull on an empty clip starts a reload at the first
+										// pellet that hits and drops the rest of the pellets.
+										if (fired) {
 											hit2.collider.GetComponent<EnemyControllerRaidHD> ().TakeDamage (damage);
 											raidHD.xml.zfhdxml.raidbullets-=1;
 											raidHD.LoadResources ();

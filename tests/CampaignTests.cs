@@ -437,4 +437,18 @@ public class CampaignDefenceTests
         Assert.False(home.blocks.activeSelf);
         Assert.True(surv.Health < 100 || save.dead > 0 || home.gameoverPanel.activeSelf);
     }
+
+    [Fact]
+    public void AShotgunsLastShellHits()
+    {
+        Shell shell = CampaignTests.Start("Scene1", z => { z.blocksType = BlocksHD.BlocksType.Iron; z.blocksHealth = 1800; }, GunsData.GunType.Ithaca);
+        HomeHD home = Object.FindObjectOfType<HomeHD>();
+        ZFHDXML save = Object.FindObjectOfType<XML>().zfhdxml;
+        var clip = typeof(SurvControllerHD).GetField("clip", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        clip.SetValue(home.survs[0], 1);
+        // The player is kept out of the fight, so only the shotgun spends bullets.
+        int bullets = save.bullets;
+        for (int i = 0; i < 3000 && (int)clip.GetValue(home.survs[0]) == 1; i++) { home.player.isFight = false; shell.Wait(0.02f); }
+        Assert.True(save.bullets < bullets);
+    }
 }
