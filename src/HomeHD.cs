@@ -442,14 +442,15 @@ public class HomeHD : MonoBehaviour {
         xml.zfhdxml.water += Random.Range (0, xml.zfhdxml.filters * 2 + 1);
         // count includes the player. Each iteration is one mouth: it eats 2 food and 2 water, or 1
         // if only 1 is left. When a stock is at 0, each remaining mouth has a 50% chance to kill a
-        // random survivor. count shrinks as people die, which also shortens the loop.
+        // random survivor, and with only the player left the game is over. count shrinks as people
+        // die, which also shortens the loop.
         int count = xml.zfhdxml.people.Count + 1;
         for (int i = 0; i < count; i++) {
             // The non-short-circuit & evaluates both operands. That has no effect here because
             // both are plain comparisons.
-            if (xml.zfhdxml.food == 0 & count != 0) {
+            if (xml.zfhdxml.food == 0 & count != 1) {
                 var rnd = Random.Range (0, 2);
-                if (rnd == 1 && xml.zfhdxml.people.Count > 0) {
+                if (rnd == 1) {
                     count--;
                     // deadID is drawn only from people, so the player never dies of hunger here.
                     int deadID = Random.Range (0, xml.zfhdxml.people.Count);
@@ -471,7 +472,7 @@ public class HomeHD : MonoBehaviour {
             } else {
                 if (xml.zfhdxml.food == 1) {
                     xml.zfhdxml.food = xml.zfhdxml.food - 1;
-                } else if (xml.zfhdxml.food == 0 & count == 0) {
+                } else if (xml.zfhdxml.food == 0 & count == 1) {
                     gameoverPanel.GetComponent<GameOverHD> ().reason = "Food";
                     gameoverPanel.SetActive (true);
                 } else {
@@ -480,9 +481,9 @@ public class HomeHD : MonoBehaviour {
                     xml.zfhdxml.food = xml.zfhdxml.food - 2;
                 }
             }
-            if (xml.zfhdxml.water == 0 & count != 0) {
+            if (xml.zfhdxml.water == 0 & count != 1) {
                 var rnd = Random.Range (0, 2);
-                if (rnd == 1 && xml.zfhdxml.people.Count > 0) {
+                if (rnd == 1) {
                     count--;
                     int deadID = Random.Range (0, xml.zfhdxml.people.Count);
 
@@ -501,7 +502,7 @@ public class HomeHD : MonoBehaviour {
             } else {
                 if(xml.zfhdxml.water == 1){
                     xml.zfhdxml.water = xml.zfhdxml.water - 1;
-                 }else if(xml.zfhdxml.water == 0 &count == 0){
+                 }else if(xml.zfhdxml.water == 0 &count == 1){
                     gameoverPanel.GetComponent<GameOverHD> ().reason = "Water";
                     gameoverPanel.SetActive(true);
                 }else{

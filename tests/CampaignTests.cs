@@ -46,14 +46,13 @@ public class CampaignTests
     }
 
     [Fact]
-    public void ANightWithoutFoodOrWaterAndOnlyThePlayerEndsSaved()
+    public void ANightWithoutFoodAndOnlyThePlayerEndsTheGame()
     {
-        // Seed 2 draws a death from the empty people list.
-        Play.Seed = 2;
-        Shell shell = Start("Scene1", z => { z.food = 0; z.water = 0; z.blocksType = BlocksHD.BlocksType.Iron; z.blocksHealth = 1800; });
+        Shell shell = Start("Scene1", z => { z.food = 0; z.blocksType = BlocksHD.BlocksType.Iron; z.blocksHealth = 1800; });
         for (int i = 0; i < 30 && Save.isDay; i++) shell.Wait(5f);
-        Object.FindObjectOfType<XML>().Load();
-        Assert.Equal((false, Save.people.Count + 1, 0), (Save.isDay, Save.actions, Save.dead));
+        shell.Wait(0.1f);
+        Assert.True(Home.gameoverPanel.activeSelf);
+        Assert.Equal("youdiedhunger", Home.gameoverPanel.GetComponent<GameOverHD>().info.text);
     }
 
     [Fact]
