@@ -539,7 +539,7 @@ public class UI : MonoBehaviour
         }
 
         // Each raid member costs one action. A squad larger than the remaining actions is
-        // rejected, but the inRaid flags set above stay as they are.
+        // rejected: its flags and the old summary are cleared, so the plan starts empty.
         if (kol <= xml.zfhdxml.actions)
         {
             RaidChooseClose();
@@ -575,7 +575,19 @@ public class UI : MonoBehaviour
                 }
             }
         }
-        else WarningOpen(Locale.GetDescription("brigadetoobig"));
+        else
+        {
+            xml.zfhdxml.player.inRaid = false;
+            for (int i = 0; i < xml.zfhdxml.people.Count; i++)
+            {
+                xml.zfhdxml.people[i].inRaid = false;
+            }
+            foreach (Transform child in raidContent)
+            {
+                GameObject.Destroy(child.gameObject);
+            }
+            WarningOpen(Locale.GetDescription("brigadetoobig"));
+        }
     }
 
     public void RaidStart()
@@ -828,6 +840,10 @@ public class UI : MonoBehaviour
         sound.PlayOneShot(click);
         CloseAllPanels();
         survsPanel.SetActive(true);
+        foreach (Transform child in survContent)
+        {
+            GameObject.Destroy(child.gameObject);
+        }
 
         GameObject newItemP = Instantiate(survItem, survContent);
         SurvItemHD newSurvItemP = newItemP.GetComponent<SurvItemHD>();
@@ -1004,8 +1020,7 @@ public class UI : MonoBehaviour
         homeHD.ReloadPeople();
         gunschangePanel.SetActive(false);
 
-        // The survivor list is cleared before SurvsOpen is called, because SurvsOpen adds rows
-        // without clearing them.
+        // The survivor list is cleared and built again by SurvsOpen with the swapped guns.
         foreach (Transform child in survContent)
         {
             GameObject.Destroy(child.gameObject);
@@ -1256,6 +1271,9 @@ public class UI : MonoBehaviour
             case 6: xml.zfhdxml.bullets = xml.zfhdxml.bullets + int.Parse(changeCount.text); break; //Bullets
         }
 
+        // The action is spent before ChangeCalculate runs, so the last one disables the button.
+        xml.zfhdxml.actions--;
+
         // After a gun is removed the gun list is rebuilt, so dropdown indices line up with the
         // shortened guns list again.
         if (ourDrop.value == 7)
@@ -1265,9 +1283,6 @@ public class UI : MonoBehaviour
 
         ChangeCalculate();
 
-        // The action is spent after the trade, and ChangeCalculate has already run above with the
-        // old action count.
-        xml.zfhdxml.actions--;
         xml.Save();
         homeHD.LoadRes();
     }
@@ -1297,8 +1312,8 @@ public class UI : MonoBehaviour
             gunsDrop.options.Add(new Dropdown.OptionData(gunname + " " + Locale.GetDescription("lvl") + " " + xml.zfhdxml.guns[i].Lvl));
         }
 
-        // The current gunsDrop.value is kept across the rebuild, so it must still be a valid index
-        // into the new list.
+        // The current gunsDrop.value is kept across the rebuild unless the list got shorter than it.
+        gunsDrop.value = Mathf.Min(gunsDrop.value, gunsDrop.options.Count - 1);
         gunsDrop.captionText.text = gunsDrop.options[gunsDrop.value].text;
         LoadGunsAttr(Helpers.GetGunName(xml.zfhdxml.guns[gunsDrop.value].Gun), xml.zfhdxml.guns[gunsDrop.value].Lvl);
     }

@@ -116,6 +116,10 @@ public class CampaignHomeTests
         Shell shell = Night(z => { }, GunsData.GunType.Dragunov);
         shell.Run("click UI.SurvsOpen");
         Assert.Equal(2, Ui.survContent.childCount);
+        shell.Run("click UI.GunsOpen");
+        shell.Run("click UI.SurvsOpen");
+        shell.Wait(0.1f);
+        Assert.Equal(2, Ui.survContent.childCount);
         shell.Run("click UI.SurvChangeGunOpen P");
         shell.Wait(0.1f);
         GunItemHD dragunov = Ui.gunschangeContent.GetComponentsInChildren<GunItemHD>().Single(g => g.gunname.text == "Dragunov");
@@ -147,21 +151,29 @@ public class CampaignHomeTests
     [Fact]
     public void TradeMovesTheStock()
     {
-        Shell shell = Night(z => { z.food = 30; z.wood = 0; });
+        Shell shell = Night(z => { z.food = 50; z.wood = 0; z.guns.Add(new Guns { Gun = GunsData.GunType.Glock, Lvl = 1, Owner = "" }); });
+        shell.Run("click UI.GunsOpen");
+        shell.Run("set UI.gunsDrop 1");
+        shell.Run("click UI.ChangeOpen");
+        shell.Run("set UI.ourDrop 7");
+        shell.Run("set UI.ourcountDrop 1");
+        shell.Run("click UI.MakeChange");
+        Assert.Single(Save.guns);
+        shell.Run("click UI.GunsOpen");
+        Assert.Equal(0, Ui.gunsDrop.value);
         shell.Run("click UI.ChangeOpen");
         shell.Run("set UI.ourcountDrop 20");
         shell.Run("set UI.otherDrop 2");
         Assert.Equal("14", Ui.changeCount.text);
         shell.Run("click UI.MakeChange");
-        Assert.Equal((10, 14), (Save.food, Save.wood));
-        shell.Run("set UI.ourcountDrop 50");
+        Assert.Equal((46, 14, 0), (Save.food, Save.wood, Save.actions));
         Assert.False(Ui.changemakeButton.enabled);
     }
 
     [Fact]
     public void RaidPlanningPicksTheBrigadeAndSuppliesThenOpensTheRaid()
     {
-        Shell shell = Night(z => { }, GunsData.GunType.Glock);
+        Shell shell = Night(z => { }, GunsData.GunType.Glock, GunsData.GunType.Glock);
         shell.Run("click UI.RaidOpen");
         shell.Wait(0.1f);
         shell.Run("click UI.RaidStart");
@@ -175,7 +187,20 @@ public class CampaignHomeTests
         Assert.Contains("brigadeno", Ui.warningText.text);
         shell.Run("click UI.RaidChooseOpen");
         shell.Wait(0.1f);
+        RaidItem2HD[] items = Ui.raidchooseContent.GetComponentsInChildren<RaidItem2HD>();
+        items[0].survcheck.isOn = items[1].survcheck.isOn = true;
+        shell.Run("click UI.MakeRaidChoose");
+        shell.Wait(0.1f);
+        Assert.Equal(2, Ui.raidContent.childCount);
+        // Three for two actions is refused, and nobody stays marked for the raid.
+        shell.Run("click UI.RaidChooseOpen");
+        shell.Wait(0.1f);
         foreach (RaidItem2HD item in Ui.raidchooseContent.GetComponentsInChildren<RaidItem2HD>()) item.survcheck.isOn = true;
+        shell.Run("click UI.MakeRaidChoose");
+        shell.Wait(0.1f);
+        Assert.Contains("brigadetoobig", Ui.warningText.text);
+        Assert.Equal((0, 0), (Ui.raidContent.childCount, Save.people.Count(p => p.inRaid)));
+        Ui.raidchooseContent.GetComponentsInChildren<RaidItem2HD>()[2].survcheck.isOn = false;
         shell.Run("click UI.MakeRaidChoose");
         shell.Wait(0.1f);
         Assert.Equal(2, Ui.raidContent.childCount);
