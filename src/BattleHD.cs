@@ -396,7 +396,7 @@ public class BattleHD : MonoBehaviour {
 			LoadResources();
 		} else if (status == "draw") {
 			// On a draw, found guns are only listed; they are not added to the save data.
-			lbullets.text = startbullets.ToString();
+			lbullets.text = (startbullets-xml.zfhdxml.raidbullets).ToString();
 			lmeds.text = (startmeds-xml.zfhdxml.raidmedkits).ToString();
 			lguns.text = Locale.GetDescription("eventguns")+": ---";
 			if (deadsurvs.Count > 0) {
@@ -545,6 +545,12 @@ public class BattleHD : MonoBehaviour {
     public void DoShare()
     {
 		sound.PlayOneShot(click);
+        // iOS has no Android intents; its share captures the finished frame.
+        if (Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            StartCoroutine(iOSShare());
+            return;
+        }
         string imagePath = Path.Combine(Application.persistentDataPath, "shared.png");
 
 		string mylink = "https://play.google.com/store/apps/details?id=com.norravo.zombieforesthd";

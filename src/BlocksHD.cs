@@ -43,7 +43,7 @@ public class BlocksHD : MonoBehaviour {
 		if (curhealth <= 0) {
 			xml.zfhdxml.blocksHealth=0;
 			StartCoroutine(Disabler());
-		} else if (curhealth < lasthealth && lasthealth >= 400*koeff && curhealth < 400*koeff) {
+		} else if (curhealth < lasthealth && lasthealth >= 400*koeff && curhealth < 400*koeff && curhealth >= 200*koeff) {
 			lasthealth = curhealth;
 			BlockState(1);
 		} else if (curhealth < lasthealth && lasthealth >= 200*koeff && curhealth < 200*koeff) {

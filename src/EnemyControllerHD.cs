@@ -251,7 +251,7 @@ public class EnemyControllerHD : MonoBehaviour
         if (other.gameObject.CompareTag("Surv"))
         {
             Surv = null;
-            attack = false;
+            attack = Block != null;
             anim.ResetTrigger("Attack");
             anim.SetTrigger("Walk");
         }
@@ -259,7 +259,7 @@ public class EnemyControllerHD : MonoBehaviour
         if (other.gameObject.CompareTag("Block"))
         {
             Block = null;
-            attack = false;
+            attack = Surv != null;
             anim.ResetTrigger("Attack");
             anim.SetTrigger("Walk");
         }

@@ -75,6 +75,11 @@ public class GameOverHD : MonoBehaviour {
 	/// </summary>
 	public void DoShare() {
 		ui.sound.PlayOneShot(ui.click);
+		// iOS has no Android intents; its share captures the finished frame.
+		if (Application.platform == RuntimePlatform.IPhonePlayer) {
+			StartCoroutine (iOSShare ());
+			return;
+		}
 		string path = System.IO.Path.Combine (Application.persistentDataPath, "shared.png");
 		string url = "https://play.google.com/store/apps/details?id=com.norravo.zombieforesthd";
 		//Instantiate the Texture2D object the same size as the screen 

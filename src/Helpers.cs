@@ -21,7 +21,7 @@ public class Helpers : MonoBehaviour {
         {
             // Fully qualified because both System and UnityEngine declare Random, and both
             // namespaces are imported.
-            result[i] = (byte)UnityEngine.Random.Range(0, 255);
+            result[i] = (byte)UnityEngine.Random.Range(0, 256);
             // ToString("X") gives a single digit for values under 16, so padding keeps every byte
             // at two characters, e.g. 10 becomes "A" and then "0A"; 16 bytes times 2 gives the
             // fixed 32-character length.

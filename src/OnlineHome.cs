@@ -3139,6 +3139,12 @@ public class OnlineHome : MonoBehaviour
     public void DoShare()
     {
         sound.PlayOneShot(click);
+        // iOS has no Android intents; its share captures the finished frame.
+        if (Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            StartCoroutine(iOSShare());
+            return;
+        }
         string fileSavePath = Path.Combine(Application.persistentDataPath, "shared.png");
         string androidshareLink = "https://play.google.com/store/apps/details?id=com.example.zombieforesthd";
 

@@ -2620,6 +2620,12 @@ public class OnlineRaid : MonoBehaviour
     public void DoShare()
     {
         sound.PlayOneShot(click);
+        // iOS has no Android intents; its share captures the finished frame.
+        if (Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            StartCoroutine(iOSShare());
+            return;
+        }
         // Captures the screen to a PNG in persistent data and shares it with text that includes
         // the offline best score.
         string imagePath = Path.Combine(Application.persistentDataPath, "shared.png");

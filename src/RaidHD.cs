@@ -697,6 +697,11 @@ public class RaidHD : MonoBehaviour
 
     public void DoShare() {
         sound.PlayOneShot(click);
+        // iOS has no Android intents; its share captures the finished frame.
+        if (Application.platform == RuntimePlatform.IPhonePlayer) {
+            StartCoroutine(iOSShare());
+            return;
+        }
         
         string path = Path.Combine(Application.persistentDataPath, "shared.png");
         string link = "https://play.google.com/store/apps/details?id=" + "com.norravo.zombieforesthd";
