@@ -18,7 +18,7 @@ public class FirebaseZFHD : MonoBehaviour
     public bool isInitialized;
 
     [HideInInspector]
-    public bool isWorking;
+    public volatile bool isWorking;
     [HideInInspector]
     public bool haveErrors;
     [HideInInspector]
@@ -67,6 +67,11 @@ public class FirebaseZFHD : MonoBehaviour
                 }
                 // haveErrors is set before isWorking is cleared, so a poller that sees isWorking
                 // false also sees the final error state.
+                haveErrors = true;
+                isWorking = false;
+            }
+            else if (task.IsCanceled)
+            {
                 haveErrors = true;
                 isWorking = false;
             }
@@ -357,7 +362,6 @@ public class FirebaseZFHD : MonoBehaviour
         errorMessage = "";
 
         string verBranch = "";
-        // Platforms not listed leave verBranch empty, so Child("") is called with an empty path.
         switch (Application.platform)
         {
             case RuntimePlatform.Android:
@@ -370,8 +374,9 @@ public class FirebaseZFHD : MonoBehaviour
                 verBranch = "vi";
                 break;
             }
-            // The Windows editor reads the Android branch.
+            // The editors and other platforms read the Android branch.
             case RuntimePlatform.WindowsEditor:
+            default:
             {
                 verBranch = "va";
                 break;

@@ -376,7 +376,8 @@ public class OnlineBattleSurv : MonoBehaviour
                                 }
                                 else
                                 {
-                                    if (clip > 0 & zfhdjson.bb > 0 && !gunbroken)
+                                    bool fired = clip > 0;
+                                    if (fired & zfhdjson.bb > 0 && !gunbroken)
                                     {
                                         sound.PlayOneShot(shootClip);
                                         anim.SetTrigger("Shoot");
@@ -410,9 +411,9 @@ public class OnlineBattleSurv : MonoBehaviour
                                         }
                                     }
                                     // Four pellets are cast even when the blast above did not
-                                    // fire. The first pellet that finds a target with the clip at
-                                    // zero starts a reload, and one with no zfhdjson.bb or a
-                                    // broken gun starts a punch.
+                                    // fire. The first pellet that finds a target with the clip
+                                    // empty before the blast starts a reload, and one with no
+                                    // zfhdjson.bb or a broken gun starts a punch.
                                     for (int j = 0; j < 4; j++)
                                     {
                                         // Each pellet is cast from the body centre, turned by up
@@ -424,7 +425,7 @@ public class OnlineBattleSurv : MonoBehaviour
                                         {
                                             if (zfhdjson.bb > 0 && !gunbroken)
                                             {
-                                                if (clip > 0)
+                                                if (fired)
                                                 {
                                                     // Every pellet that lands spends one zfhdjson.bb and
                                                     // rolls wear, but the clip loses only one round per
@@ -516,7 +517,7 @@ public class OnlineBattleSurv : MonoBehaviour
             }
         }
         //заклинивание оружия
-        if (!gunbroken)
+        if (!gunbroken && !gunlocked)
         {
             // Jam chance per shot is 0.1 - hp / 1000. For example, hp 20 gives 8% and hp 50 gives
             // 5%. At hp 100 or more it never jams.

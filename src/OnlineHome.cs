@@ -2910,8 +2910,8 @@ public class OnlineHome : MonoBehaviour
             {
                 Destroy(child.gameObject);
             }
-            // The ranking list arrives with the best entry last. Walking backwards lets place = 20
-            // - i give the last of 20 entries place 1.
+            // The ranking list arrives with the best entry last. Walking backwards lets place =
+            // Count - i give the last entry place 1.
             for (int i = ratingCache.Count - 1; i >= 0; i--)
             {
                 OnlineRatingItem item = Instantiate(ratingItem, ratingContent).GetComponent<OnlineRatingItem>();

@@ -287,6 +287,9 @@ public class OnlineRaid : MonoBehaviour
             if(enemies.Length == 0)
             {
                 isAttack = false;
+                // A pending delayed entry is stopped, so no survivors enter after the win.
+                StopAllCoroutines();
+                isDelayed = false;
                 if(!isOnline) AttackEnd(true);
                 else OpenAwardGun();
             }
@@ -847,7 +850,8 @@ public class OnlineRaid : MonoBehaviour
         // is fixed per floor.
         float xpos = 0;
         float ypos = 0;
-        for(int j = 0; j < UnityEngine.Random.Range(1, opz.rms * 2); j++)
+        int pplcount = UnityEngine.Random.Range(1, opz.rms * 2);
+        for(int j = 0; j < pplcount; j++)
         {
             string personid = OnlineHelpers.GenerateShortID();
 
@@ -885,7 +889,8 @@ public class OnlineRaid : MonoBehaviour
         #endregion
         #region Fences
         opz.fncs = new List<OnlineJSON.OnlineFences>();
-        for(int j = 0; j < UnityEngine.Random.Range(1, opz.rms * 2); j++)
+        int fncscount = UnityEngine.Random.Range(1, opz.rms * 2);
+        for(int j = 0; j < fncscount; j++)
         {
             switch(UnityEngine.Random.Range(1, zones + 1))
             {

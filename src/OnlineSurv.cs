@@ -269,7 +269,7 @@ public class OnlineSurv : MonoBehaviour
                         for (int i = 0; i < colls.Length; i++)
                         {
                             // A target is skipped when a room wall blocks the straight line to it.
-                            if (!Physics2D.Raycast(myTransform.position, colls[i].transform.position - myTransform.position, 50, roomMask))
+                            if (!Physics2D.Raycast(myTransform.position, colls[i].transform.position - myTransform.position, Vector2.Distance(myTransform.position, colls[i].transform.position), roomMask))
                             {
                                 // Scale sign flips the sprite to face the target; isLeft drives
                                 // the aim mirroring and muzzle flash.
@@ -331,7 +331,8 @@ public class OnlineSurv : MonoBehaviour
                                         // Shotguns play one shot effect, then cast four spread
                                         // rays; each ray that hits spends a bullet, so one shot
                                         // can use up to four.
-                                        if (clip > 0 & zfhdjson.blts > 0 && !gunbroken)
+                                        bool fired = clip > 0;
+                                        if (fired & zfhdjson.blts > 0 && !gunbroken)
                                         {
                                             sound.PlayOneShot(shootClip);
                                             anim.SetTrigger("Shoot");
@@ -360,7 +361,7 @@ public class OnlineSurv : MonoBehaviour
                                             {
                                                 if (zfhdjson.blts > 0 && !gunbroken)
                                                 {
-                                                    if (clip > 0)
+                                                    if (fired)
                                                     {
                                                         ray.collider.GetComponent<OnlineZombie>().TakeDamage(damage, peopleID);
                                                         zfhdjson.blts--;
@@ -429,7 +430,7 @@ public class OnlineSurv : MonoBehaviour
         }
         // Jam chance falls with gun health: hp 40 gives 0.1 - 0.04 = 6%, and it is zero from hp
         // 100 up.
-        if(!gunbroken && Random.value<0.1f-(zfhdjson.guns[gunIndex].hp/1000f))
+        if(!gunbroken && !gunlocked && Random.value<0.1f-(zfhdjson.guns[gunIndex].hp/1000f))
         {
             StartCoroutine(GunLock(zfhdjson.guns[gunIndex].hp));
         }

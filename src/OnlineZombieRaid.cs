@@ -175,6 +175,11 @@ public class OnlineZombieRaid : MonoBehaviour
                 {
                     myTransform.position = Vector3.MoveTowards(myTransform.position, new Vector3(destination.x, myTransform.position.y, myTransform.position.z), MoveSpeed * Time.deltaTime);
                 }
+                else
+                {
+                    // A standing defender keeps looking for a target.
+                    CheckDestination();
+                }
                 if (Time.time > timetovoice)
                 {
                     timetovoice = Time.time + Random.Range(5.51f, 21.51f);

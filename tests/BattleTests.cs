@@ -92,6 +92,20 @@ public class BattleTests
     }
 
     [Fact]
+    public void AShotgunsLastShellHits()
+    {
+        Shell shell = Sent(GunsData.GunType.Ithaca, 1, 400, 1);
+        shell.Wait(5f);
+        OnlineBattleSurv ours = Object.FindObjectsOfType<OnlineBattleSurv>().Single(f => !f.isEnemy);
+        var clip = typeof(OnlineBattleSurv).GetField("clip", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        clip.SetValue(ours, 1);
+        shell.Run("click OnlineBattle.StartFight");
+        shell.Run("click OnlineBattleSurv.Attack");
+        for (int i = 0; i < 3000 && (int)clip.GetValue(ours) == 1; i++) shell.Wait(0.02f);
+        Assert.True(int.Parse(Battle.bulletsText.text) < 400);
+    }
+
+    [Fact]
     public void TheDeadLeaveTheirSelectorAndRunningAwayLoses()
     {
         Play.Seed = 9;

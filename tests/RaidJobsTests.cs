@@ -76,6 +76,12 @@ public class RaidJobsTests
         Assert.True(zombies > 0);
         Attack(shell);
         Assert.Equal(7, Save.rdtm);
+        // A defender standing on the ground floor sees the brigade come in and leaves its place.
+        var standing = typeof(OnlineZombieRaid).GetField("isStoyak", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        var groundFloor = Object.FindObjectsOfType<OnlineZombieRaid>().Where(z => z.isDefender && z.transform.position.y < -3.5f && (bool)standing.GetValue(z)).ToList();
+        Assert.NotEmpty(groundFloor);
+        shell.Wait(3f);
+        Assert.All(groundFloor, z => Assert.False(z && !z.dead && (bool)standing.GetValue(z)));
         for (int i = 0; i < 40 && !Raid.awardPanel.activeSelf; i++) shell.Wait(5f);
         Assert.True(Raid.awardPanel.activeSelf);
         Assert.Equal(zombies, Save.kill);
@@ -107,7 +113,7 @@ public class RaidJobsTests
     [Fact]
     public void AttackingZombiesMeetTheHousesFences()
     {
-        Play.Seed = 12;
+        Play.Seed = 6;
         Shell shell = Start(z => { for (int i = 0; i < 6; i++) z.zmbs.Add(new OnlineJSON.OnlineZZ { id = "z" + i, skin = i, hp = "300.0", exp = "0.0", lvl = 5 }); });
         shell.Run("click " + House(h => h.isOnline) + ".InDaHouse");
         shell.Wait(0.5f);
@@ -288,6 +294,7 @@ public class OnlineRaidTests
         home.GetZFHDJSON().guns[0].gun = GunsData.GunType.M21;
         home.GetZFHDJSON().blts = 2000;
         home.GetZFHDJSON().meds = 50;
+        home.GetZFHDJSON().zmbs.Add(new OnlineJSON.OnlineZZ { id = "z", skin = 1, hp = "100.0", exp = "0.0", lvl = 1 });
         int guns = home.GetZFHDJSON().guns.Count;
         shell.Run("click OnlineHome.RaidOpen");
         shell.Run("click OnlineHome.RaidYes");
@@ -302,8 +309,14 @@ public class OnlineRaidTests
         shell.Run("click OnlineRaid.AttackOpen");
         shell.Run("click OnlineRaid.AttackTakeAll");
         shell.Run("click OnlineRaid.AttackStart");
-        for (int i = 0; i < 40 && !Raid.awardPanel.activeSelf; i++) shell.Wait(5f);
+        // The zombies go first; the defender falls before the survivors' entry.
+        shell.Wait(1f);
+        foreach (OnlineSurvRaid defender in Object.FindObjectsOfType<OnlineSurvRaid>().Where(s => s.isDefender))
+            for (int i = 0; i < 100; i++) defender.TakeDamage(1000f);
+        for (int i = 0; i < 40 && !Raid.awardPanel.activeSelf; i++) shell.Wait(1f);
         Assert.True(Raid.awardPanel.activeSelf);
+        shell.Wait(16f);
+        Assert.Empty(Object.FindObjectsOfType<OnlineSurvRaid>().Where(s => !s.isDefender));
         Assert.Equal(guns + 1, Raid.GetZFHDJSON().guns.Count);
         shell.Run("click OnlineRaid.GoHome");
         shell.Wait(2f);
