@@ -58,6 +58,18 @@ public class BaseTests
         Assert.True(OnlineHelpers.MakeFloat(save.ppl[0].exp) >= 15f);
         Assert.Empty(Play.Tagged("Enemy"));
     }
+
+    [Fact]
+    public void AShotgunsLastShellHits()
+    {
+        Shell shell = StartWith("OfflineHome", z => { z.blts = 500; z.guns[0].gun = GunsData.GunType.Ithaca; });
+        shell.Wait(0.1f);
+        OnlineSurv surv = Find<OnlineSurv>();
+        var clip = typeof(OnlineSurv).GetField("clip", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        clip.SetValue(surv, 1);
+        for (int i = 0; i < 3000 && (int)clip.GetValue(surv) == 1; i++) shell.Wait(0.02f);
+        Assert.True(Find<OnlineHome>().GetZFHDJSON().blts < 500);
+    }
 }
 
 public class FenceTests
