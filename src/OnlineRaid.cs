@@ -109,6 +109,7 @@ public class OnlineRaid : MonoBehaviour
 
     bool isAttack;
     bool isDelayed;
+    Coroutine delayedAttack;
     float timetocheck;
     GameObject[] enemies;
     int totalEnemies;
@@ -288,7 +289,7 @@ public class OnlineRaid : MonoBehaviour
             {
                 isAttack = false;
                 // A pending delayed entry is stopped, so no survivors enter after the win.
-                StopAllCoroutines();
+                if(isDelayed) StopCoroutine(delayedAttack);
                 isDelayed = false;
                 if(!isOnline) AttackEnd(true);
                 else OpenAwardGun();
@@ -1315,7 +1316,7 @@ public class OnlineRaid : MonoBehaviour
                 // Zombie rows are always spawned straight away. If any zombie was picked (more
                 // picks than held survivors), the survivors join 15 seconds later. With survivors
                 // only, they all enter at once.
-                if(attackedquan > delayesAttackers.Count) StartCoroutine(DelayedAttack());
+                if(attackedquan > delayesAttackers.Count) delayedAttack = StartCoroutine(DelayedAttack());
                 else InstantAttack();
             }
         }
