@@ -1020,23 +1020,13 @@ public class UI : MonoBehaviour
         homeHD.ReloadPeople();
         gunschangePanel.SetActive(false);
 
-        // The survivor list is cleared and built again by SurvsOpen with the swapped guns.
-        foreach (Transform child in survContent)
-        {
-            GameObject.Destroy(child.gameObject);
-        }
-
+        // SurvsOpen clears the survivor list and builds it again with the swapped guns.
         SurvsOpen();
     }
 
     public void SurvChangeGunClose()
     {
         gunschangePanel.SetActive(false);
-
-        foreach (Transform child in survContent)
-        {
-            GameObject.Destroy(child.gameObject);
-        }
 
         SurvsOpen();
     }
